@@ -209,7 +209,7 @@ public class Station : Node
             
             ConnectedStation.HostWorldArea.OpenNeighbors(ConnectedStation.WorldAreaCoords);
             ConnectedStation.AddCharacter(player, true, true);
-            player.Controller.RefreshPossibleMoves(refreshNodeHighlighting: true);
+            player.Controller.RefreshPossibleMoves();
 
             var cameraController = GameManager.Instance.CameraController;
             cameraController.TargetPosition = player.transform.position;

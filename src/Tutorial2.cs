@@ -266,7 +266,7 @@ public class Tutorial2 : TutorialSequence
 
 	private void OnPlayerStrengthAndLifeStageChanged(string propertyName, object newValue){
 		// Strength changes while still a newborn do not count as a milestone.
-		if(propertyName == "Strength" && _player.CurrentLifeStage != LifeStages.NewBorn){
+		if(propertyName == "Strength" && _player.CurrentLifeStage != LifeStage.Child){
 			_player.PropertyChanged -= OnPlayerStrengthAndLifeStageChanged;
 			MessageBox.Show(ScriptLocalization.Get("MILESTONES"), ScriptLocalization.Get("MILESTONES Message"), LootFactory.GetIcon(StatBonusType.Lifespan));
 		}

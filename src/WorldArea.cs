@@ -331,7 +331,7 @@ public class WorldArea : MonoBehaviour {
     public void TurnStarted() {
         for (int i = 0; i < Characters.Count; ++i) {
             if (Characters[i].Controller != null) {
-                Characters[i].Controller.RefreshPossibleMoves(resetPath: false, pathRefresh: true);
+                Characters[i].Controller.RefreshPossibleMoves(false, true);
             } else {
                 Debug.Log("Character" + Characters[i].Name + " has no controller!");
             }

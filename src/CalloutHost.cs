@@ -1,0 +1,70 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Parent of the callouts of one layer (the HUD or the world). Creates loot callouts and hands
+/// loot to the player through the callout's flight to the player's HUD.
+/// </summary>
+public class CalloutHost : MonoBehaviour
+{
+	public GameObject CalloutPrefab;
+
+	/// <summary>
+	/// Creates a callout showing the loot: its callout icon, and the value of a stat bonus.
+	/// </summary>
+	public Callout Add(Loot loot)
+	{
+		Callout callout = Instantiate(CalloutPrefab).GetComponent<Callout>();
+		Add(callout);
+		callout.Icon = loot.CalloutIcon;
+		StatBonus bonus = loot as StatBonus;
+		callout.Text = bonus != null ? bonus.Value.ToString() : null;
+		return callout;
+	}
+
+	public void Add(Callout callout)
+	{
+		callout.transform.SetParent(transform, false);
+	}
+
+	/// <summary>
+	/// The callout grows at the source (the player when null), flies to the sidebar spot for the
+	/// loot, and only then does the player receive it.
+	/// </summary>
+	public Coroutine GiveToPlayer(Loot loot, Transform source = null)
+	{
+		return StartCoroutine(DoGiveToPlayer(loot, source));
+	}
+
+	IEnumerator DoGiveToPlayer(Loot loot, Transform source)
+	{
+		Player player = GameManager.Instance.Player;
+		if (source == null)
+		{
+			source = player.transform;
+		}
+
+		Callout callout = Add(loot);
+		yield return callout.GrowUp(source);
+		StatBonus bonus = loot as StatBonus;
+		if (bonus != null)
+		{
+			SoundEffectsController.PlayStatBonusSound(bonus);
+		}
+		yield return callout.Scaler.Pulse();
+
+		LootCalloutTarget target = GameManager.Instance.Sidebar.GetLootTarget(loot);
+		if (target != null)
+		{
+			yield return callout.MoveTo(target.transform, Vector2.zero);
+			yield return callout.ShrinkDown(target.transform);
+			if (target.Scaler != null)
+			{
+				target.Scaler.Pulse();
+			}
+		}
+		Destroy(callout.gameObject);
+
+		player.ReceiveLoot(loot);
+	}
+}
