@@ -47,13 +47,14 @@ public static class MapPicture
             for (int x = cx - halfWidth; x <= cx + halfWidth; x++)
             {
                 Vector3 p = new Vector3(x, y, 0f);
-                Node node = world.GetNode(p);
+                WorldArea area;
+                Node node = NodeAt(world, p, out area);
                 if (node == null)
                 {
                     sb.Append("   .");
                     continue;
                 }
-                if (!world.IsOpen(p))
+                if (area.Clouds != null && !area.Clouds.IsOpen(p))
                 {
                     sb.Append("  ~~");
                     continue;
@@ -95,6 +96,24 @@ public static class MapPicture
               .Append(") on ").Append(player.HostNode.type).Append('\n');
         }
         return sb.ToString();
+    }
+
+    /// <summary>The node of the area whose grid holds the world position.</summary>
+    static Node NodeAt(WorldBase world, Vector3 position, out WorldArea area)
+    {
+        area = null;
+        if (world.WorldAreas == null) return null;
+        foreach (WorldArea a in world.WorldAreas)
+        {
+            if (a == null) continue;
+            Node node = a.GetNodeAt(position);
+            if (node != null)
+            {
+                area = a;
+                return node;
+            }
+        }
+        return null;
     }
 
     /// <summary>Three letters of the type name, made unique among the codes already shown.</summary>

@@ -161,7 +161,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            foreach (GameObject go in Walk(includeInactive))
+            foreach (GameObject go in Walk(includeInactive, true))
             {
                 T t = go.GetComponent<T>();
                 if (t != null) return t;
@@ -173,7 +173,7 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            foreach (GameObject go in Walk(includeInactive))
+            foreach (GameObject go in Walk(includeInactive, true))
             {
                 Component c = go.GetComponent(type);
                 if ((object)c != null) return c;
@@ -186,7 +186,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> result = new List<T>();
-            foreach (GameObject go in Walk(includeInactive))
+            foreach (GameObject go in Walk(includeInactive, true))
                 foreach (Component c in go._components)
                     if (c is T t && !c._destroyed) result.Add(t);
             return result.ToArray();
@@ -223,9 +223,10 @@ namespace UnityEngine
         }
 
         /// <summary>This object and its descendants, depth first; inactive branches skipped unless asked.</summary>
-        internal IEnumerable<GameObject> Walk(bool includeInactive)
+        /// <summary>With searchRoot the start object is searched whatever its own active state.</summary>
+        internal IEnumerable<GameObject> Walk(bool includeInactive, bool searchRoot = false)
         {
-            if (!includeInactive && !ActiveChain) yield break;
+            if (!includeInactive && !searchRoot && !ActiveChain) yield break;
             Stack<Transform> stack = new Stack<Transform>();
             stack.Push(_transform);
             while (stack.Count > 0)
@@ -233,7 +234,7 @@ namespace UnityEngine
                 Transform t = stack.Pop();
                 GameObject go = t._gameObject;
                 if (go._destroyed) continue;
-                if (!includeInactive && !go._activeSelf) continue;
+                if (!includeInactive && !go._activeSelf && !(searchRoot && go == this)) continue;
                 yield return go;
                 for (int i = t._children.Count - 1; i >= 0; i--) stack.Push(t._children[i]);
             }
