@@ -207,9 +207,24 @@ public class Character : MonoBehaviour, IPropertyChangeNotifier, IActionable {
     private set;
   }
 
+  private Node _hostNode;
+  /// <summary>
+  /// The character leaves its previous node's list and joins the new one's, so setting it alone
+  /// moves the character (SpiritStatue puts its boss on the statue this way).
+  /// </summary>
   public Node HostNode {
-    get;
-    set;
+    get {
+      return _hostNode;
+    }
+    set {
+      if (_hostNode != null && _hostNode != value) {
+        _hostNode.Characters.Remove(this);
+      }
+      _hostNode = value;
+      if (_hostNode != null && !_hostNode.Characters.Contains(this)) {
+        _hostNode.Characters.Add(this);
+      }
+    }
   }
 
   public WorldArea HostWorldArea {
@@ -306,7 +321,8 @@ public class Character : MonoBehaviour, IPropertyChangeNotifier, IActionable {
 
   /// <summary>
   /// A move under way is completed first, so anyone counting moves is not left waiting. Only the
-  /// player stays visible, for the game's end.
+  /// player stays, for the game's end; any other character is destroyed, so a dead boss leaves its
+  /// area (WorldArea.Boss is null again, as DoomTower and the save expect).
   /// </summary>
   private void OnLifespanReached(LifespanTracker life) {
     if (!Dead) {
@@ -328,6 +344,7 @@ public class Character : MonoBehaviour, IPropertyChangeNotifier, IActionable {
 
       if (!(this is Player)) {
         gameObject.SetActive(false);
+        Destroy(gameObject);
       }
     }
   }

@@ -467,8 +467,13 @@ public class DoomTower : Town
         {
             MeteorTimer = 30;
         }
+    }
 
-        // The pots are looked up again after loading, because subscriptions are not saved.
+    public override void LoadConnections(BinaryReader reader)
+    {
+        base.LoadConnections(reader);
+        // The pots are looked up again once every node is loaded, because subscriptions are not
+        // saved.
         RefreshOfferingPots();
     }
 }

@@ -69,6 +69,10 @@ public class GameManager : MonoBehaviour
     private MusicChangeType _musicType;
     private List<Character> _savedCharacters = new List<Character>();
 
+    /// <summary>
+    /// Not cleared when the manager is destroyed: the scene's nodes are destroyed after it (it sits
+    /// on the root) and unsubscribe from it in their OnDestroy. The next manager's Awake replaces it.
+    /// </summary>
     public static GameManager Instance { get; private set; }
 
     public event Action<int> YearChanged;
@@ -192,14 +196,6 @@ public class GameManager : MonoBehaviour
         StartTurn();
     }
 
-    void OnDestroy()
-    {
-        if (Instance == this)
-        {
-            Instance = null;
-        }
-    }
-
     #endregion
 
     #region Game Start
@@ -207,7 +203,7 @@ public class GameManager : MonoBehaviour
     void StartNewGame()
     {
         CurrentYear = 0;
-        CurrentGeneration = 1;
+        CurrentGeneration = 0;
 
         Player.Reset();
         CharacterFactory.RanomizeCharacter(Player, CharacterType.All);

@@ -2,8 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Shows one loot on a node, and gives it to the player who steps there. Picking the loot up
-/// destroys the host.
+/// Shows one loot on a node. Picking the loot up destroys the host.
 /// </summary>
 public class LootHost : MonoBehaviour
 {
@@ -47,34 +46,6 @@ public class LootHost : MonoBehaviour
                 _scaler = GetComponent<Scaler>();
             }
             return _scaler;
-        }
-    }
-
-    void OnEnable()
-    {
-        if (GameManager.Instance != null && GameManager.Instance.Player != null)
-        {
-            GameManager.Instance.Player.MoveComplete += OnPlayerMoveComplete;
-        }
-    }
-
-    void OnDisable()
-    {
-        if (GameManager.Instance != null && GameManager.Instance.Player != null)
-        {
-            GameManager.Instance.Player.MoveComplete -= OnPlayerMoveComplete;
-        }
-    }
-
-    /// <summary>
-    /// The player picks the loot up on ending a move on its node, staying put included. Equipment
-    /// with no free slot stays where it lies.
-    /// </summary>
-    void OnPlayerMoveComplete(Character player)
-    {
-        if (_loot != null && _loot.HostNode != null && player.HostNode == _loot.HostNode && !player.Dead)
-        {
-            player.ReceiveLoot(_loot);
         }
     }
 

@@ -162,6 +162,7 @@ public class MatingGame : MonoBehaviour {
 
 		lootDeck.Add(LifeBonusLarge());
 		lootDeck.Add(LifeBonusMedium());
+		lootDeck.Add(DmgBonusLarge());
 
 		// Greedy parents or BlockMoney turn all three money cards into strength and lifespan
 		// cards.

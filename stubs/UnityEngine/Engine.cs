@@ -14,8 +14,11 @@ namespace UnityEngine
     /// </summary>
     public static class Engine
     {
-        /// <summary>One frame lasts 1/30 s of unscaled time.</summary>
-        public const float FrameInterval = 1f / 30f;
+        /// <summary>
+        /// One frame lasts a little over 1/30 s of unscaled time. As with real frame times, no sum
+        /// of frames lands exactly on the half-second thresholds that the scripts compare with.
+        /// </summary>
+        public const float FrameInterval = 0.034f;
 
         internal const int ScreenWidth = 1920;
         internal const int ScreenHeight = 1080;

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using I2.Loc;
+using UnityEngine;
+using Xunit;
+
+public class SaveAndMenusTests
+{
+	static string Who(Character c)
+	{
+		string s = c.Name + " " + c.Strength + "/" + c.Damage + " $" + c.Money + " f" + c.Fame + " " + c.Life.BirthYear + "+" + c.Life.Lifespan;
+		foreach (Equipment e in c.Equipment)
+			s += " " + (e == null ? "-" : e.Type.ToString());
+		return s;
+	}
+
+	static string Bytes(Action<BinaryWriter> save)
+	{
+		MemoryStream m = new MemoryStream();
+		BinaryWriter w = new BinaryWriter(m);
+		save(w);
+		w.Flush();
+		return Convert.ToBase64String(m.ToArray());
+	}
+
+	// Year, hero, every node (type, shown, cleared, loot, quest, characters) and the quests; with
+	// nodeBytes also what each node saves (towns left out: a load rebuilds their type and mates).
+	static string State(bool nodeBytes)
+	{
+		GameManager g = GameManager.Instance;
+		StringBuilder sb = new StringBuilder("year " + g.CurrentYear + " gen " + g.CurrentGeneration + " " + Who(g.Player)
+			+ " " + g.Player.Gender + " at " + g.Player.HostNode.transform.position + "\n");
+		foreach (WorldArea a in g.World.WorldAreas)
+		{
+			sb.AppendLine(a.name + " " + a.IsDiscovered + " " + a.Quests.Count);
+			for (int y = 0; y < a.WorldHeight; y++)
+				for (int x = 0; x < a.WorldWidth; x++)
+				{
+					Node n = a.GetNodeAt(x, y);
+					NodeClearedHandler h = n.GetComponent<NodeClearedHandler>();
+					sb.Append(x + "," + y + " " + n.type + " " + n.gameObject.activeSelf + (h != null && h.Cleared ? " cleared" : "")
+						+ " loot " + n.LootHosts.Count + " " + (n.Quest == null ? "" : n.Quest.Type.ToString()));
+					foreach (Character c in n.Characters)
+						sb.Append(" | " + Who(c));
+					if (nodeBytes && !(n is Town))
+						sb.Append(" " + Bytes(n.SaveObjects) + " " + Bytes(n.SaveConnections));
+					sb.AppendLine();
+				}
+		}
+		Quest q;
+		for (int i = 0; (q = g.QuestManager.GetQuestAt(i)) != null; i++)
+			sb.AppendLine(q.Type + " " + q.Complete + " " + q.Discovered);
+		return sb.ToString();
+	}
+
+	[Fact]
+	public void ContinueRestoresTheSameGameAndTeardownLogsNoError()
+	{
+		using (GameHarness h = new GameHarness(seed: 2))
+		{
+			Player p = GameHarness.Player;
+			WorldBase world = GameHarness.Game.World;
+			p.ReceiveLoot(LootFactory.Create(EquipmentType.Battleaxe1));
+			world.GetNode(new Vector2(22, -2)).AddLoot(LootFactory.Create(StatBonusType.Money, 300));
+			GameHarness.Key(KeyCode.UpArrow);
+			Assert.Equal(300, p.Money);
+			GameHarness.Key(KeyCode.RightArrow);
+			Assert.True(world.GetNode(new Vector2(23, -2)).GetComponent<NodeClearedHandler>().Cleared);
+			GameHarness.Key(KeyCode.LeftArrow);
+			string before = State(false);
+
+			List<string> log = new List<string>();
+			Action<string> writer = Engine.LogWriter;
+			Engine.LogWriter = log.Add;
+			try
+			{
+				using (h.Restart())
+				{
+					Assert.DoesNotContain(log, l => l.Contains("Exception"));
+					Assert.Equal(before, State(false));
+					Assert.Empty(Engine.Errors);
+				}
+			}
+			finally
+			{
+				Engine.LogWriter = writer;
+			}
+		}
+	}
+
+	[Theory]
+	[InlineData(1)]
+	[InlineData(3)]
+	[InlineData(4)]
+	public void EveryNodeTypeSurvivesSaveAndLoad(int seed)
+	{
+		using (GameHarness h = new GameHarness(seed: seed))
+		{
+			List<NodeType> types = new List<NodeType>();
+			foreach (NodeType t in Enum.GetValues(typeof(NodeType)))
+				if (Resources.Load<GameObject>("Nodes/" + t) != null && t != NodeType.DoomTower && t != NodeType.Lair)
+					types.Add(t);
+			int k = 0;
+			foreach (WorldArea a in GameHarness.Game.World.WorldAreas)
+				for (int y = 1; y < a.WorldHeight - 1; y++)
+					for (int x = 1; x < a.WorldWidth - 1 && k < types.Count; x++)
+						if (a.GetNodeAt(x, y).type == NodeType.Empty && a.GetNodeAt(x, y).Characters.Count == 0)
+							a.PlaceNode(types[k++], x, y);
+			Assert.Equal(types.Count, k);
+			GameHarness.Game.World.CloseAll();
+			GameHarness.Player.HostWorldArea.OpenNeighbors(GameHarness.Player.WorldAreaCoords);
+			SaveLoadManager.SaveGame(0, new GameSaveInfo { PlayerRigIndices = new sbyte[0], PlayerRigColors = new Color32[0] });
+			string before = State(true);
+
+			using (h.Restart())
+			{
+				Assert.Empty(Engine.Errors);
+				Assert.Equal(before, State(true));
+			}
+		}
+	}
+
+	[Fact]
+	public void LastHeroDyingShowsTheTotalsSharesAndANewGameFollows()
+	{
+		using (GameHarness h = new GameHarness(seed: 5))
+		{
+			Player p = GameHarness.Player;
+			p.ReceiveLoot(LootFactory.Create(StatBonusType.Money, 700));
+			p.Life.Lifespan = p.Life.Age + 1;
+			GameHarness.Key(KeyCode.Space);
+			GameHarness.Key(KeyCode.Space);
+
+			Assert.True(p.Dead);
+			Assert.False(SaveLoadManager.HasGame(0));
+			string screen = GameHarness.Screen;
+			Assert.Contains("GameOverMenu/StatsPanel/Total Years: \"" + GameHarness.Game.CurrentYear + "\"", screen);
+			Assert.Contains("GameOverMenu/StatsPanel/Total Money: \"700\"", screen);
+			Assert.Equal(p.Fame, SaveLoadManager.LoadGameSaveInfo(0).TotalFame);
+
+			List<string> log = new List<string>();
+			Action<string> writer = Engine.LogWriter;
+			Engine.LogWriter = log.Add;
+			GameHarness.Press("ShareButton");
+			Engine.LogWriter = writer;
+			Assert.True(File.Exists(Path.Combine(h.DataPath, "screenshot.png")));
+			Assert.Contains(log, l => l.StartsWith("NativeShare") && l.Contains("screenshot.png"));
+
+			using (h.Restart())
+			{
+				Assert.Equal(0, GameHarness.Game.CurrentYear);
+				Assert.False(GameHarness.Player.Dead);
+				Assert.DoesNotContain("GameOverMenu", GameHarness.Screen);
+			}
+		}
+	}
+
+	[Fact]
+	public void SaveSlotsWithoutAGameStartFreshAndShowEmptyTotals()
+	{
+		using (GameHarness h = new GameHarness(seed: 5))
+		{
+			GameSaveInfo empty = SaveLoadManager.LoadGameSaveInfo(7);
+			Assert.Equal(0, empty.TotalYears + empty.TotalFame + empty.PlayerRigIndices.Length);
+
+			GameHarness.Key(KeyCode.Space);
+			File.WriteAllBytes(Path.Combine(h.DataPath, "save0.dat"), new byte[] { 99, 0, 0, 0 });
+			using (h.Restart())
+			{
+				Assert.Equal(0, GameHarness.Game.CurrentYear);
+				Assert.Empty(Engine.Errors);
+			}
+		}
+	}
+
+	[Fact]
+	public void CreditsPagesMoveForwardAndBackAndWrap()
+	{
+		using (new GameHarness("Credits"))
+		{
+			Assert.Contains("Page1/Heading", GameHarness.Screen);
+			GameHarness.Press("NextButton");
+			Assert.Contains("Page2/Heading", GameHarness.Screen);
+			Assert.DoesNotContain("Page1/", GameHarness.Screen);
+			GameHarness.Press("PreviousButton");
+			GameHarness.Press("PreviousButton");
+			Assert.Contains("Page4/Heading", GameHarness.Screen);
+			GameHarness.Press("NextButton");
+			Assert.Contains("Page1/Heading", GameHarness.Screen);
+		}
+	}
+
+	[Fact]
+	public void LanguageButtonsSwitchOnlyToALanguageTheTableHolds()
+	{
+		using (new GameHarness())
+		{
+			GameHarness.Press("Language French");
+			Assert.Equal("English", LocalizationManager.CurrentLanguage);
+			Assert.Equal("Forest", ScriptLocalization.Get("Nodes/Forest"));
+			GameHarness.Press("Language English");
+			Assert.Equal("English", LocalizationManager.CurrentLanguage);
+			Assert.Equal("Forest", ScriptLocalization.Get("Nodes/Forest"));
+		}
+	}
+}
