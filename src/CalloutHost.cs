@@ -9,6 +9,16 @@ public class CalloutHost : MonoBehaviour
 {
 	public GameObject CalloutPrefab;
 
+	int _giving;
+
+	/// <summary>
+	/// True while loot is still on its way to the player.
+	/// </summary>
+	public bool Giving
+	{
+		get { return _giving > 0; }
+	}
+
 	/// <summary>
 	/// Creates a callout showing the loot: its callout icon, and the value of a stat bonus.
 	/// </summary>
@@ -44,6 +54,7 @@ public class CalloutHost : MonoBehaviour
 			source = player.transform;
 		}
 
+		_giving++;
 		Callout callout = Add(loot);
 		yield return callout.GrowUp(source);
 		StatBonus bonus = loot as StatBonus;
@@ -66,5 +77,6 @@ public class CalloutHost : MonoBehaviour
 		Destroy(callout.gameObject);
 
 		player.ReceiveLoot(loot);
+		_giving--;
 	}
 }

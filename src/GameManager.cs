@@ -216,6 +216,7 @@ public class GameManager : MonoBehaviour
         if (Player.HostNode == null)
         {
             World.OnNewGenerationStarted();
+            MoveTravellers();
             World.CloseAll();
             PlacePlayerInHomeTown();
         }
@@ -366,6 +367,11 @@ public class GameManager : MonoBehaviour
             RevealAroundPlayer();
         }
 
+        // Rewards still flying to the HUD (a completed quest's fame) land before the save.
+        while (HudCalloutHost.Giving)
+        {
+            yield return null;
+        }
         EndTurn();
     }
 
@@ -628,8 +634,23 @@ public class GameManager : MonoBehaviour
     {
         CurrentGeneration++;
         World.OnNewGenerationStarted();
+        MoveTravellers();
         SetYear(CurrentYear + GENERATION_YEARS);
         _generationAdvanced = true;
+    }
+
+    /// <summary>
+    /// Each generation the caravan and the pair of airships move to new places; the first time
+    /// they are placed. The tutorial's single area has room for neither.
+    /// </summary>
+    void MoveTravellers()
+    {
+        World world = World as World;
+        if (world != null && !GameControl.Instance.Tutorial)
+        {
+            world.MoveCaravan();
+            world.MoveAirship();
+        }
     }
 
     /// <summary>

@@ -61,14 +61,26 @@ public class SaveAndMenusTests
 		using (GameHarness h = new GameHarness(seed: 2))
 		{
 			Player p = GameHarness.Player;
-			WorldBase world = GameHarness.Game.World;
 			p.ReceiveLoot(LootFactory.Create(EquipmentType.Battleaxe1));
-			world.GetNode(new Vector2(22, -2)).AddLoot(LootFactory.Create(StatBonusType.Money, 300));
-			GameHarness.Key(KeyCode.UpArrow);
-			Assert.Equal(300, p.Money);
-			GameHarness.Key(KeyCode.RightArrow);
-			Assert.True(world.GetNode(new Vector2(23, -2)).GetComponent<NodeClearedHandler>().Cleared);
-			GameHarness.Key(KeyCode.LeftArrow);
+			// A forest on a free side cell, with money lying on it: stepping there takes both.
+			Direction side = Direction.None;
+			foreach (Direction d in new[] { Direction.West, Direction.North, Direction.East, Direction.South })
+			{
+				Node n = p.HostWorldArea.GetNodeAt(p.WorldAreaCoords + d);
+				if (side == Direction.None && n != null && (n.type == NodeType.Empty || n.type == NodeType.BuildLocation))
+					side = d;
+			}
+			Node forest = p.HostWorldArea.PlaceNode(NodeType.Forest, p.WorldAreaCoords + side);
+			forest.OnNewGenerationStarted();
+			forest.AddLoot(LootFactory.Create(StatBonusType.Money, 300));
+			p.Controller.RefreshPossibleMoves();
+			int money = p.Money;
+			GameHarness.Key(new[] { KeyCode.LeftArrow, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.DownArrow }[(int)side - 1]);
+			Assert.Same(forest, p.HostNode);
+			Assert.True(p.Money >= money + 300);
+			Assert.True(forest.GetComponent<NodeClearedHandler>().Cleared);
+			// The turn ends, and the game is saved, once the forest's loot has reached the hero.
+			GameHarness.Wait(3);
 			string before = State(false);
 
 			List<string> log = new List<string>();
