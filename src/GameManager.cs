@@ -633,9 +633,10 @@ public class GameManager : MonoBehaviour
     public void AdvanceGeneration()
     {
         CurrentGeneration++;
+        // The years pass first, so what the new generation brings (mates, loot) starts from then.
+        SetYear(CurrentYear + GENERATION_YEARS);
         World.OnNewGenerationStarted();
         MoveTravellers();
-        SetYear(CurrentYear + GENERATION_YEARS);
         _generationAdvanced = true;
     }
 

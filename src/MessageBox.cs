@@ -69,6 +69,15 @@ public class MessageBox : MonoBehaviour
 
 	void Awake()
 	{
+		// A root that replaces another in the same frame (the tutorial's end) starts empty: the
+		// old instance's OnDestroy comes later and no longer clears
+		if (_instance != null && _instance != this)
+		{
+			_queue.Clear();
+			_current = null;
+			_lastAdded = null;
+			Closed = null;
+		}
 		_instance = this;
 		_panel = transform.Find("Panel").gameObject;
 		_blocker = _panel.transform.Find("Blocker").gameObject;

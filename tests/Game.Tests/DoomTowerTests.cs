@@ -90,6 +90,7 @@ public class DoomTowerTests
 			Town target = GameHarness.Player.HostWorldArea.FindNodes<Town>().First(t => t.TownType.name != "Slum");
 			GameHarness.Key(KeyCode.Space);
 			GameHarness.Key(KeyCode.Space);
+			GameHarness.Key(KeyCode.Space);
 			Assert.True(WaitFor(() => GameHarness.Screen.Contains("\"Demon Attack!\"")));
 			Assert.True(WaitFor(() => GameHarness.Game.State == GameManager.GameState.TurnStarted));
 			Assert.Equal("Slum", target.TownType.name);
