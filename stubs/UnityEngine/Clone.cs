@@ -11,7 +11,8 @@ namespace UnityEngine
     {
         static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, PositionRotation? placement)
+        /// <summary>A root copy of the object's hierarchy at the original's world position, woken; else a field copy (a ScriptableObject).</summary>
+        internal static Object Instantiate(Object original)
         {
             if ((object)original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is GameObject || original is Component)
@@ -22,27 +23,9 @@ namespace UnityEngine
                 clone.name = source.name + "(Clone)";
                 CopyComponentFields(map);
 
-                Transform t = clone._transform;
-                Transform st = source._transform;
-                if ((object)parent != null)
-                {
-                    t._parent = parent;
-                    parent._children.Add(t);
-                }
-                else
-                {
-                    Engine.AddRoot(clone);
-                }
-                if (placement.HasValue)
-                {
-                    t.position = placement.Value.Position;
-                    t.rotation = placement.Value.Rotation;
-                }
-                else if ((object)parent == null || worldPositionStays)
-                {
-                    t.position = st.position;
-                    t.rotation = st.rotation;
-                }
+                Engine.AddRoot(clone);
+                clone._transform.position = source._transform.position;
+                clone._transform.rotation = source._transform.rotation;
 
                 foreach (GameObject go in clone.Walk(true))
                     foreach (Component c in go._components)
@@ -50,19 +33,11 @@ namespace UnityEngine
                 if (clone.activeInHierarchy) Lifecycle.ActivateTree(clone);
                 return map[original];
             }
-            if (original is ScriptableObject)
-            {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                Dictionary<Object, Object> map = new Dictionary<Object, Object> { { original, copy } };
-                CopyFields(original, copy, map, 0);
-                copy.name = original.name + "(Clone)";
-                Lifecycle.CallScriptableObjectStart((ScriptableObject)copy);
-                return copy;
-            }
-            Object shallow = original.ShallowCopy();
-            shallow._id = new Object()._id;
-            shallow.name = original.name + "(Clone)";
-            return shallow;
+            Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+            CopyFields(original, copy, new Dictionary<Object, Object> { { original, copy } }, 0);
+            copy.name = original.name + "(Clone)";
+            if (copy is ScriptableObject so) Lifecycle.CallScriptableObjectStart(so);
+            return copy;
         }
 
         /// <summary>
@@ -74,7 +49,6 @@ namespace UnityEngine
             GameObject copy = new GameObject(source.name, inScene, source._transform is RectTransform);
             copy._activeSelf = source._activeSelf;
             copy.layer = source.layer;
-            copy.tag = source.tag;
             copy._transform.CopyLocalFrom(source._transform);
             map[source] = copy;
             map[source._transform] = copy._transform;
@@ -144,6 +118,7 @@ namespace UnityEngine
                 f.SetValue(target, CloneValue(f.GetValue(source), map, depth));
         }
 
+        /// <summary>References into the copied hierarchy point at the copy; arrays, lists and [Serializable] classes are copied deep.</summary>
         static object CloneValue(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value == null) return null;
@@ -153,7 +128,7 @@ namespace UnityEngine
                 return map.TryGetValue(o, out mapped) ? mapped : o;
             }
             Type t = value.GetType();
-            if (t.IsPrimitive || t.IsEnum || value is string) return value;
+            if (t.IsValueType || value is string) return value;
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
@@ -166,11 +141,8 @@ namespace UnityEngine
                 foreach (object item in (IList)value) copy.Add(CloneValue(item, map, depth));
                 return copy;
             }
-            if (depth > 8) return t.IsValueType ? value : null;
-            if (t.Namespace != null && t.Namespace.StartsWith("System")) return value;
-            if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return value;
-            object result = t.IsValueType ? RuntimeHelpers.GetUninitializedObject(t) : NewInstance(t);
-            if (t.IsValueType) result = value;
+            if (depth > 8) return null;
+            object result = NewInstance(t);
             CopyFields(value, result, map, depth + 1);
             return result;
         }

@@ -18,14 +18,12 @@ namespace UnityEngine
         /// One frame lasts a little over 1/30 s of unscaled time. As with real frame times, no sum
         /// of frames lands exactly on the half-second thresholds that the scripts compare with.
         /// </summary>
-        public const float FrameInterval = 0.034f;
+        internal const float FrameInterval = 0.034f;
 
         internal const int ScreenWidth = 1920;
         internal const int ScreenHeight = 1080;
 
         internal static double ScaledTime;
-        internal static double UnscaledTime;
-        internal static double LevelLoadTime;
         internal static float DeltaTime;
         internal static float TimeScale = 1f;
         internal static bool InFrame;
@@ -39,7 +37,7 @@ namespace UnityEngine
         public static int FrameCount { get; private set; }
 
         /// <summary>The folder that Resources.Load reads (Assets/Resources).</summary>
-        public static string ResourcesRoot { get; private set; }
+        internal static string ResourcesRoot { get; private set; }
 
         /// <summary>Error and exception log lines since Start (they are printed too).</summary>
         public static List<string> Errors { get; private set; } = new List<string>();
@@ -63,8 +61,6 @@ namespace UnityEngine
             Random.Reset(seed);
             FrameCount = 0;
             ScaledTime = 0;
-            UnscaledTime = 0;
-            LevelLoadTime = 0;
             DeltaTime = 0f;
             TimeScale = 1f;
             QuitRequested = false;
@@ -72,10 +68,7 @@ namespace UnityEngine
             Errors = new List<string>();
             Input.Reset();
             Coroutines.Reset();
-            LayerMask.ResetLayers();
             AssetLoader.Reset();
-            PlayerPrefs.Reload();
-            SceneManagement.SceneManager.Reset();
             GameObject eventSystem = new GameObject("EventSystem");
             eventSystem._dontDestroyOnLoad = true;
             eventSystem.AddComponent<EventSystem>();
@@ -103,8 +96,8 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: input set since the last frame applies, time advances by 1/30 s (scaled), then
-        /// Start, Update, coroutines, LateUpdate, due destroys, end-of-frame coroutines; then the
-        /// per-frame input (downs, ups, scroll) is cleared.
+        /// Start, Update, coroutines, LateUpdate, due destroys, a pending LoadScene; then the
+        /// per-frame input (downs, ups) is cleared.
         /// </summary>
         public static void Step()
         {
@@ -115,7 +108,6 @@ namespace UnityEngine
                 Input.BeginFrame();
                 DeltaTime = FrameInterval * TimeScale;
                 ScaledTime += DeltaTime;
-                UnscaledTime += FrameInterval;
 
                 _behaviours.RemoveAll(b => !b._registered);
                 MonoBehaviour[] snapshot = _behaviours.ToArray();
@@ -131,13 +123,11 @@ namespace UnityEngine
                 {
                     if (mb._started && mb._registered && !mb._destroyed && mb.isActiveAndEnabled) Lifecycle.Call(mb, "Update");
                 }
-                Coroutines.Tick(false);
+                Coroutines.Tick();
                 foreach (MonoBehaviour mb in snapshot)
                 {
                     if (mb._started && mb._registered && !mb._destroyed && mb.isActiveAndEnabled) Lifecycle.Call(mb, "LateUpdate");
                 }
-                ProcessDestroys();
-                Coroutines.Tick(true);
                 ProcessDestroys();
                 if (PendingScene != null)
                 {
@@ -166,22 +156,21 @@ namespace UnityEngine
         public static void MouseDown(int button) { Input.Queue(KeyCode.Mouse0 + button, true); }
         public static void MouseUp(int button) { Input.Queue(KeyCode.Mouse0 + button, false); }
 
-        /// <summary>The pointer in screen pixels (0,0 bottom left; 1920x1080).</summary>
-        public static void SetMousePosition(Vector2 screenPosition) { Input._mousePosition = new Vector3(screenPosition.x, screenPosition.y, 0f); }
-
-        /// <summary>The pointer over a world point, through Camera.main.</summary>
-        public static void SetMouseWorldPosition(Vector2 worldPosition) { SetMousePosition(Camera.WorldToScreen(Camera.main, worldPosition)); }
-
-        public static void Scroll(float delta) { Input._pendingScroll += delta; }
+        /// <summary>The pointer over a world point, through Camera.main (screen pixels: 0,0 bottom left; 1920x1080).</summary>
+        public static void SetMouseWorldPosition(Vector2 worldPosition)
+        {
+            Vector3 screen = Camera.WorldToScreen(Camera.main, worldPosition);
+            Input._mousePosition = new Vector3(screen.x, screen.y, 0f);
+        }
 
         /// <summary>
         /// An active, interactable Button: by full path, then path ending, then object name, then the
         /// text of its label (case-insensitive at the end). Null when none matches.
         /// </summary>
-        public static Button FindButton(string nameOrPath)
+        static Button FindButton(string nameOrPath)
         {
             List<Button> buttons = new List<Button>();
-            foreach (GameObject go in SceneObjects(false))
+            foreach (GameObject go in SceneObjects())
                 foreach (Button b in go.GetComponents<Button>())
                     if (b.enabled && b.interactable) buttons.Add(b);
             foreach (Button b in buttons) if (b.transform.Path == nameOrPath) return b;
@@ -190,13 +179,13 @@ namespace UnityEngine
             foreach (Button b in buttons)
             {
                 Text label = b.GetComponentInChildren<Text>();
-                if (label != null && label.text != null && label.text.Trim() == nameOrPath.Trim()) return b;
+                if (label != null && label.text.Trim() == nameOrPath.Trim()) return b;
             }
             foreach (Button b in buttons) if (b.transform.Path.EndsWith("/" + nameOrPath, StringComparison.OrdinalIgnoreCase) || string.Equals(b.name, nameOrPath, StringComparison.OrdinalIgnoreCase)) return b;
             foreach (Button b in buttons)
             {
                 Text label = b.GetComponentInChildren<Text>();
-                if (label != null && label.text != null && string.Equals(label.text.Trim(), nameOrPath.Trim(), StringComparison.OrdinalIgnoreCase)) return b;
+                if (label != null && string.Equals(label.text.Trim(), nameOrPath.Trim(), StringComparison.OrdinalIgnoreCase)) return b;
             }
             return null;
         }
@@ -217,7 +206,7 @@ namespace UnityEngine
         public static string Describe()
         {
             StringBuilder sb = new StringBuilder();
-            foreach (GameObject go in SceneObjects(false))
+            foreach (GameObject go in SceneObjects())
             {
                 foreach (Component c in go._components)
                 {
@@ -239,8 +228,6 @@ namespace UnityEngine
 
         internal static void RemoveRoot(GameObject go) { _roots.Remove(go); }
 
-        internal static int RootIndex(GameObject go) { return _roots.IndexOf(go); }
-
         internal static List<GameObject> Roots { get { return _roots; } }
 
         internal static void Register(MonoBehaviour mb)
@@ -250,21 +237,20 @@ namespace UnityEngine
             _behaviours.Add(mb);
         }
 
-        /// <summary>Every scene object, depth first from the roots in order.</summary>
-        internal static IEnumerable<GameObject> SceneObjects(bool includeInactive)
+        /// <summary>Every active scene object, depth first from the roots in order.</summary>
+        internal static IEnumerable<GameObject> SceneObjects()
         {
             foreach (GameObject root in _roots.ToArray())
             {
                 if (root._destroyed) continue;
-                foreach (GameObject go in root.Walk(includeInactive)) yield return go;
+                foreach (GameObject go in root.Walk(false)) yield return go;
             }
         }
 
-        internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
+        internal static IEnumerable<Object> FindObjects(Type type)
         {
-            foreach (GameObject go in SceneObjects(includeInactive))
+            foreach (GameObject go in SceneObjects())
             {
-                if (type.IsInstanceOfType(go)) yield return go;
                 foreach (Component c in go._components.ToArray())
                 {
                     if (c._destroyed || !type.IsInstanceOfType(c)) continue;

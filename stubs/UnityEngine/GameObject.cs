@@ -12,18 +12,10 @@ namespace UnityEngine
         internal bool _dontDestroyOnLoad;
         internal Transform _transform;
         int _layer;
-        string _tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, true, false)
         {
             Engine.AddRoot(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
         }
 
         internal GameObject(string name, bool inScene, bool rectTransform)
@@ -53,9 +45,6 @@ namespace UnityEngine
         }
 
         public int layer { get { return _layer; } set { _layer = value; } }
-        public string tag { get { return _tag; } set { _tag = value; } }
-        public bool isStatic { get; set; }
-        public bool CompareTag(string tag) { return _tag == tag; }
 
         public void SetActive(bool value)
         {
@@ -70,26 +59,13 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(Type componentType)
-        {
-            return AddComponentInternal(componentType, true);
+            return (T)AddComponentInternal(typeof(T), true);
         }
 
         internal Component AddComponentInternal(Type componentType, bool lifecycle)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponentInternal(t, lifecycle);
-            }
-            if (typeof(Transform).IsAssignableFrom(componentType))
-            {
-                if (componentType.IsInstanceOfType(_transform)) return _transform;
-                return ReplaceTransform(componentType);
-            }
+                if (GetComponent(req.m_Type0) == null) AddComponentInternal(req.m_Type0, lifecycle);
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c._gameObject = this;
             _components.Add(c);
@@ -102,22 +78,6 @@ namespace UnityEngine
                 }
             }
             return c;
-        }
-
-        Transform ReplaceTransform(Type type)
-        {
-            Transform old = _transform;
-            Transform t = (Transform)Activator.CreateInstance(type, true);
-            t._gameObject = this;
-            t.CopyLocalFrom(old);
-            t._parent = old._parent;
-            t._children.AddRange(old._children);
-            foreach (Transform child in t._children) child._parent = t;
-            if ((object)old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = t;
-            _components[_components.IndexOf(old)] = t;
-            _transform = t;
-            old._destroyed = true;
-            return t;
         }
 
         public T GetComponent<T>()
@@ -134,26 +94,11 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-                if (!c._destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
             foreach (Component c in _components)
                 if (c is T t && !c._destroyed) result.Add(t);
-            return result.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            foreach (Component c in _components)
-                if (type.IsInstanceOfType(c) && !c._destroyed) result.Add(c);
             return result.ToArray();
         }
 
@@ -169,18 +114,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (GameObject go in Walk(includeInactive, true))
-            {
-                Component c = go.GetComponent(type);
-                if ((object)c != null) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -189,36 +122,6 @@ namespace UnityEngine
             foreach (GameObject go in Walk(includeInactive, true))
                 foreach (Component c in go._components)
                     if (c is T t && !c._destroyed) result.Add(t);
-            return result.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            result.Clear();
-            result.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = _transform; (object)t != null; t = t._parent)
-            {
-                if (!t._gameObject.ActiveChain) continue;
-                T c = t._gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> result = new List<T>();
-            for (Transform t = _transform; (object)t != null; t = t._parent)
-            {
-                if (!includeInactive && !t._gameObject.ActiveChain) continue;
-                result.AddRange(t._gameObject.GetComponents<T>());
-            }
             return result.ToArray();
         }
 
@@ -240,31 +143,12 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (Component c in _components.ToArray())
-                if (c is MonoBehaviour mb) Lifecycle.CallMessage(mb, methodName, value);
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null); }
-
-        public void BroadcastMessage(string methodName, object value)
-        {
-            foreach (GameObject go in new List<GameObject>(Walk(false))) go.SendMessage(methodName, value);
-        }
-
-        /// <summary>
-        /// The first active object in the scene with that name; a name with '/' is a path from a
-        /// root (leading '/') or from any object.
-        /// </summary>
+        /// <summary>The first active object in the scene with that name; a name with '/' is a path ending there.</summary>
         public static GameObject Find(string name)
         {
             if (string.IsNullOrEmpty(name)) return null;
-            bool rooted = name.StartsWith("/");
-            string[] parts = name.Trim('/').Split('/');
-            foreach (GameObject go in Engine.SceneObjects(false))
+            string[] parts = name.Split('/');
+            foreach (GameObject go in Engine.SceneObjects())
             {
                 if (go.name != parts[parts.Length - 1]) continue;
                 Transform t = go._transform;
@@ -274,27 +158,9 @@ namespace UnityEngine
                     t = t._parent;
                     if ((object)t == null || t._gameObject.name != parts[i]) { ok = false; break; }
                 }
-                if (ok && rooted && (object)t._parent != null) ok = false;
                 if (ok) return go;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.SceneObjects(false))
-                if (go._tag == tag) return go;
-            return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> result = new List<GameObject>();
-            foreach (GameObject go in Engine.SceneObjects(false))
-                if (go._tag == tag) result.Add(go);
-            return result.ToArray();
         }
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
         internal bool _started;
         internal bool _registered;
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -23,26 +21,18 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return Coroutines.Start(this, routine, null);
+            return Coroutines.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo m = Lifecycle.FindMethod(GetType(), methodName, value == null ? 0 : 1);
+            MethodInfo m = Lifecycle.FindMethod(GetType(), methodName);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            IEnumerator routine = (IEnumerator)m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, value == null ? null : new[] { value }, null);
-            if (!Object.IsAlive(this) || !_gameObject.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-                return null;
-            }
-            return Coroutines.Start(this, routine, methodName);
+            return StartCoroutine((IEnumerator)m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null));
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -50,64 +40,25 @@ namespace UnityEngine
             if (routine != null) Coroutines.Stop(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
-
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName); }
-
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
-
-        public void Invoke(string methodName, float time)
-        {
-            StartInvoke(methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            StartInvoke(methodName, time, repeatRate);
-        }
-
-        void StartInvoke(string methodName, float time, float repeatRate)
-        {
-            if (!_gameObject.activeInHierarchy) return;
-            Coroutines.Start(this, InvokeRoutine(methodName, time, repeatRate), "Invoke:" + methodName);
-        }
-
-        IEnumerator InvokeRoutine(string methodName, float time, float repeatRate)
-        {
-            if (time > 0f) yield return new WaitForSeconds(time);
-            else yield return null;
-            while (true)
-            {
-                Lifecycle.CallMessage(this, methodName, null);
-                if (repeatRate < 0f) yield break;
-                yield return new WaitForSeconds(repeatRate);
-            }
-        }
-
-        public void CancelInvoke() { Coroutines.StopWhere(this, n => n != null && n.StartsWith("Invoke:")); }
-
-        public void CancelInvoke(string methodName) { Coroutines.StopWhere(this, n => n == "Invoke:" + methodName); }
-
-        public bool IsInvoking(string methodName) { return Coroutines.Any(this, "Invoke:" + methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     /// <summary>Calls the lifecycle methods, found by reflection like Unity's messages (any access, inherited).</summary>
     internal static class Lifecycle
     {
-        static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
 
-        internal static MethodInfo FindMethod(Type type, string name, int paramCount)
+        /// <summary>The most derived parameterless instance method of that name.</summary>
+        internal static MethodInfo FindMethod(Type type, string name)
         {
-            var key = (type, name, paramCount);
+            var key = (type, name);
             MethodInfo found;
             if (_methods.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == name && m.GetParameters().Length == paramCount && !m.IsGenericMethodDefinition) { found = m; break; }
+                    if (m.Name == name && m.GetParameters().Length == 0 && !m.IsGenericMethodDefinition) { found = m; break; }
                 }
                 if (found != null) break;
             }
@@ -115,40 +66,20 @@ namespace UnityEngine
             return found;
         }
 
-        /// <summary>Calls a parameterless message; exceptions are logged, as Unity does. A returned IEnumerator runs as a coroutine.</summary>
+        /// <summary>Calls a parameterless message; exceptions are logged, as Unity does.</summary>
         internal static void Call(Object target, string name)
         {
-            MethodInfo m = FindMethod(target.GetType(), name, 0);
+            MethodInfo m = FindMethod(target.GetType(), name);
             if (m == null) return;
             try
             {
-                object result = m.Invoke(m.IsStatic ? null : target, BindingFlags.DoNotWrapExceptions, null, null, null);
-                if (result is IEnumerator routine && target is MonoBehaviour mb && mb._gameObject.activeInHierarchy)
-                    Coroutines.Start(mb, routine, name);
+                m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
             }
             catch (Exception e)
             {
                 Debug.LogException(e);
             }
         }
-
-        internal static void CallMessage(MonoBehaviour mb, string name, object value)
-        {
-            MethodInfo m = FindMethod(mb.GetType(), name, value == null ? 0 : 1) ?? (value == null ? FindMethod(mb.GetType(), name, 1) : null);
-            if (m == null) return;
-            object[] args = m.GetParameters().Length == 0 ? null : new[] { value };
-            try
-            {
-                object result = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, null);
-                if (result is IEnumerator routine && mb._gameObject.activeInHierarchy) Coroutines.Start(mb, routine, name);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
-        }
-
-        internal static bool Has(Type type, string name) { return FindMethod(type, name, 0) != null; }
 
         /// <summary>Awake once, then OnEnable if the component is enabled and its object active.</summary>
         internal static void Activate(MonoBehaviour mb)

@@ -1,17 +1,9 @@
 // Part of the plain stand-in of the Unity engine: Transform (hierarchy, local and world space) and RectTransform.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World,
-        Self
-    }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
@@ -28,31 +20,11 @@ namespace UnityEngine
             _localScale = other._localScale;
         }
 
-        public Transform parent
-        {
-            get { return _parent; }
-            set { SetParent(value, true); }
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while ((object)t._parent != null) t = t._parent;
-                return t;
-            }
-        }
+        public Transform parent { get { return _parent; } }
 
         public int childCount { get { return _children.Count; } }
 
-        public Transform GetChild(int index)
-        {
-            if (index < 0 || index >= _children.Count) throw new UnityException("Transform child out of bounds");
-            return _children[index];
-        }
-
-        public IEnumerator GetEnumerator() { return new List<Transform>(_children).GetEnumerator(); }
+        public Transform GetChild(int index) { return _children[index]; }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -93,35 +65,6 @@ namespace UnityEngine
 
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-        public int GetSiblingIndex()
-        {
-            if ((object)_parent != null) return _parent._children.IndexOf(this);
-            return Engine.RootIndex(_gameObject);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if ((object)_parent == null) return;
-            List<Transform> list = _parent._children;
-            list.Remove(this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray()) child.SetParent(null, true);
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; (object)t != null; t = t._parent)
-                if ((object)t == (object)parent) return true;
-            return false;
-        }
-
         /// <summary>A descendant by path ("a/b"), inactive ones included.</summary>
         public Transform Find(string name)
         {
@@ -130,8 +73,6 @@ namespace UnityEngine
             Transform t = this;
             foreach (string part in name.Split('/'))
             {
-                if (part == "") continue;
-                if (part == "..") { t = t._parent; if ((object)t == null) return null; continue; }
                 Transform next = null;
                 foreach (Transform child in t._children)
                     if (child._gameObject.name == part && !child._destroyed) { next = child; break; }
@@ -144,9 +85,7 @@ namespace UnityEngine
         public Transform FindChild(string name) { return Find(name); }
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -160,16 +99,10 @@ namespace UnityEngine
             set { _localRotation = (object)_parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
         public Vector3 lossyScale
         {
             get { return (object)_parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 position)
         {
@@ -177,18 +110,10 @@ namespace UnityEngine
             return (object)_parent == null ? p : _parent.TransformPoint(p);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 p = (object)_parent == null ? position : _parent.InverseTransformPoint(position);
             return Unscale(Quaternion.Inverse(_localRotation) * (p - _localPosition));
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = _localRotation * Vector3.Scale(_localScale, vector);
-            return (object)_parent == null ? v : _parent.TransformVector(v);
         }
 
         public Vector3 InverseTransformVector(Vector3 vector)
@@ -197,33 +122,15 @@ namespace UnityEngine
             return Unscale(Quaternion.Inverse(_localRotation) * v);
         }
 
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
         Vector3 Unscale(Vector3 v)
         {
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-        public void Translate(Vector3 translation, Space relativeTo)
+        /// <summary>Rotates by Euler angles in local space.</summary>
+        public void Rotate(float xAngle, float yAngle, float zAngle)
         {
-            if (relativeTo == Space.World) position += translation;
-            else position += TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
-
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) _localRotation = _localRotation * q;
-            else rotation = q * rotation;
+            _localRotation = _localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         }
 
         /// <summary>The path of names from the scene root, "a/b/c".</summary>
@@ -250,45 +157,14 @@ namespace UnityEngine
 
         internal void SetRect(Rect rect) { m_Rect = rect; }
 
-        public Vector2 sizeDelta
-        {
-            get { return m_Rect.size; }
-            set { m_Rect = new Rect(m_Rect.center.x - value.x / 2f, m_Rect.center.y - value.y / 2f, value.x, value.y); }
-        }
-
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 s = sizeDelta;
-            if (axis == Axis.Horizontal) s.x = size; else s.y = size;
-            sizeDelta = s;
-        }
-
         /// <summary>World positions of the rect's corners: bottom left, top left, top right, bottom right.</summary>
         public void GetWorldCorners(Vector3[] fourCornersArray)
         {
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
             Rect r = m_Rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
+            fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
+            fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
+            fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
+            fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
         }
     }
 }
