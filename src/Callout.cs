@@ -22,11 +22,6 @@ public class Callout : MonoBehaviour
 
 	public string Text
 	{
-		get
-		{
-			Initialize();
-			return _text != null ? _text.text : null;
-		}
 		set
 		{
 			Initialize();
@@ -39,11 +34,6 @@ public class Callout : MonoBehaviour
 
 	public Sprite Icon
 	{
-		get
-		{
-			Initialize();
-			return _icon != null ? _icon.sprite : null;
-		}
 		set
 		{
 			Initialize();

@@ -28,7 +28,6 @@ public class CameraController : MonoBehaviour
 
 	public Vector2 TargetPosition
 	{
-		get { return _targetPosition; }
 		set
 		{
 			_targetPosition = value;

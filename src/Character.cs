@@ -32,7 +32,6 @@ public class Character : MonoBehaviour, IPropertyChangeNotifier, IActionable {
   private Abilities _abilities = new Abilities();
   private Gender _gender;
   private bool _facingLeft;
-  private bool _moving;
   private bool _initialized;
   private Animator _animator;
   private Coroutine _moveCoroutine;
@@ -162,9 +161,6 @@ public class Character : MonoBehaviour, IPropertyChangeNotifier, IActionable {
   }
 
   public Color HairColor {
-    get {
-      return Rig.HairColor;
-    }
     set {
       Rig.HairColor = value;
     }
@@ -182,11 +178,7 @@ public class Character : MonoBehaviour, IPropertyChangeNotifier, IActionable {
   }
 
   public bool Moving {
-    get {
-      return _moving;
-    }
     set {
-      _moving = value;
       _animator.SetBool("Moving", value);
     }
   }

@@ -5,15 +5,10 @@ using UnityEngine;
 /// and takes the sprites and colours of each later one.
 /// </summary>
 public class CharacterPreview : MonoBehaviour {
-  private Character _targetCharacter;
   private CharacterRig _rig;
 
   public Character TargetCharacter {
-    get {
-      return _targetCharacter;
-    }
     set {
-      _targetCharacter = value;
       if (_rig == null) {
         _rig = Instantiate(value.Rig);
         _rig.transform.SetParent(transform, false);

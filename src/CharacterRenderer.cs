@@ -32,9 +32,6 @@ public class CharacterRenderer : MonoBehaviour {
   }
 
   public string SortingLayerName {
-    get {
-      return _partRenderers[0].sortingLayerName;
-    }
     set {
       for (int i = 0; i < _partRenderers.Length; i++) {
         _partRenderers[i].sortingLayerName = value;

@@ -16,7 +16,6 @@ public abstract class DataBinding : MonoBehaviour
 
 	public IPropertyChangeNotifier Source
 	{
-		get { return _source; }
 		set
 		{
 			if (_source != value)

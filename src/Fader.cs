@@ -9,8 +9,7 @@ public class Fader : MonoBehaviour
 {
 	public enum FadeDirection
 	{
-		In,
-		Out
+		In
 	}
 
 	private Graphic _graphic;
@@ -57,14 +56,14 @@ public class Fader : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Fades the alpha from 0 to 1 (In) or from 1 to 0 (Out), keeping the colour.
+	/// Fades the alpha from 0 to 1 (In), keeping the colour.
 	/// </summary>
 	public void Fade(FadeDirection direction, float duration)
 	{
 		Color from = Color;
 		Color to = from;
-		from.a = direction == FadeDirection.In ? 0f : 1f;
-		to.a = 1f - from.a;
+		from.a = 0f;
+		to.a = 1f;
 		StopRoutine();
 		Color = from;
 		if (isActiveAndEnabled)

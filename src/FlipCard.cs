@@ -51,11 +51,6 @@ public class FlipCard : MonoBehaviour
 	/// </summary>
 	public bool Interactable
 	{
-		get
-		{
-			Initialize();
-			return _button.interactable;
-		}
 		set
 		{
 			Initialize();

@@ -53,7 +53,6 @@ public class MessageBox : MonoBehaviour
 	/// </summary>
 	public static bool ShowNameInputPanel
 	{
-		get { return _lastAdded != null && _lastAdded.ShowNameInputPanel; }
 		set
 		{
 			if (_lastAdded != null)

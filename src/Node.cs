@@ -41,16 +41,11 @@ public class Node : MonoBehaviour, IActionable
     }
 
     /// <summary>
-    /// Whether the node counts as a town improvement: the enabled state of its TownImprovement
-    /// component, false without one.
+    /// Whether the node counts as a town improvement: enables or disables its TownImprovement
+    /// component, where it has one.
     /// </summary>
     public bool TownImprovement
     {
-        get
-        {
-            TownImprovement improvement = GetComponent<TownImprovement>();
-            return improvement != null && improvement.enabled;
-        }
         set
         {
             TownImprovement improvement = GetComponent<TownImprovement>();

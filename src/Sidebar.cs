@@ -22,7 +22,6 @@ public class Sidebar : MonoBehaviour
 	/// </summary>
 	public Node TargetNode
 	{
-		get { return _targetNode; }
 		set
 		{
 			_targetNode = value;
