@@ -207,14 +207,25 @@ public class SaveAndMenusTests
 	[Fact]
 	public void LanguageButtonsSwitchOnlyToALanguageTheTableHolds()
 	{
-		using (new GameHarness())
+		using (new GameHarness(seed: 5))
 		{
-			GameHarness.Press("Language French");
-			Assert.Equal("English", LocalizationManager.CurrentLanguage);
-			Assert.Equal("Forest", ScriptLocalization.Get("Nodes/Forest"));
-			GameHarness.Press("Language English");
-			Assert.Equal("English", LocalizationManager.CurrentLanguage);
-			Assert.Equal("Forest", ScriptLocalization.Get("Nodes/Forest"));
+			try
+			{
+				// Seed 5 puts a rock at (1, 21); its sidebar name goes through ScriptLocalization.
+				GameHarness.Press("Language French");
+				Assert.Equal("French", LocalizationManager.CurrentLanguage);
+				GameHarness.Click(new Vector2(1, 21), 1);
+				Assert.Contains("NodePage/NameText: \"Rocher\"", GameHarness.Screen);
+				GameHarness.Press("Language English");
+				Assert.Equal("English", LocalizationManager.CurrentLanguage);
+				GameHarness.Click(new Vector2(1, 21), 1);
+				Assert.Contains("NodePage/NameText: \"Rock\"", GameHarness.Screen);
+				Assert.False(LocalizationManager.HasLanguage("German"));
+			}
+			finally
+			{
+				LocalizationManager.CurrentLanguage = "English";
+			}
 		}
 	}
 }
