@@ -206,8 +206,9 @@ public class GameManager : MonoBehaviour
         CurrentGeneration = 0;
 
         Player.Reset();
-        CharacterFactory.RanomizeCharacter(Player, CharacterType.All);
+        // Born first, so the look is picked for a grown hero.
         Player.Life.BirthYear = CurrentYear - GENERATION_YEARS;
+        CharacterFactory.RanomizeCharacter(Player, CharacterType.All);
 
         World.Generate();
 

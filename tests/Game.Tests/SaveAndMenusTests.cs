@@ -211,16 +211,24 @@ public class SaveAndMenusTests
 		{
 			try
 			{
-				// Seed 5 puts a rock at (1, 21); its sidebar name goes through ScriptLocalization.
+				Vector2 home = GameHarness.Player.HostNode.transform.position;
+				GameHarness.Click(home, 1);
+				string english = GameHarness.Screen;
 				GameHarness.Press("Language French");
 				Assert.Equal("French", LocalizationManager.CurrentLanguage);
-				GameHarness.Click(new Vector2(1, 21), 1);
-				Assert.Contains("NodePage/NameText: \"Rocher\"", GameHarness.Screen);
+				GameHarness.Click(home, 1);
+				Assert.NotEqual(english, GameHarness.Screen);
+				Assert.Contains("NodePage/NameText: \"" + GameHarness.Player.HostNode.GetName() + "\"", GameHarness.Screen);
+				Assert.DoesNotContain("NodePage/NameText: \"" + GameHarness.Player.HostNode.GetName() + "\"", english);
 				GameHarness.Press("Language English");
+				GameHarness.Click(home, 1);
+				Assert.Equal(english, GameHarness.Screen);
+
+				// A language the table lacks leaves the current one.
+				SetLanguage lacking = UnityEngine.Object.FindObjectsOfType<SetLanguage>()[0];
+				lacking._Language = "German";
+				lacking.ApplyLanguage();
 				Assert.Equal("English", LocalizationManager.CurrentLanguage);
-				GameHarness.Click(new Vector2(1, 21), 1);
-				Assert.Contains("NodePage/NameText: \"Rock\"", GameHarness.Screen);
-				Assert.False(LocalizationManager.HasLanguage("German"));
 			}
 			finally
 			{
