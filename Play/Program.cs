@@ -137,7 +137,6 @@ public static class Program
                     return true;
                 }
                 field.text = rest;
-                field.onEndEdit.Invoke(field.text);
                 break;
             default:
                 Console.WriteLine(Help);

@@ -54,11 +54,4 @@ namespace UnityEngine.Events
             foreach (UnityAction a in _calls.ToArray()) a();
         }
     }
-
-    /// <summary>Nothing listens to it: no listener is added and no asset wires a call.</summary>
-    [Serializable]
-    public class UnityEvent<T0>
-    {
-        public void Invoke(T0 arg0) { }
-    }
 }

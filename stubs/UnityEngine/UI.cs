@@ -66,20 +66,11 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField] string m_Text = "";
 #pragma warning disable CS0649 // set by the assets
         [SerializeField] int m_CharacterLimit;
         [SerializeField] Text m_TextComponent;
 #pragma warning restore CS0649
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
-
         /// <summary>Cut to the character limit; the text component shows it.</summary>
         public string text
         {

@@ -98,7 +98,6 @@ public class TownTests
 
 			InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().First(f => f.enabled && f.interactable);
 			field.text = "Alba Stone";
-			field.onEndEdit.Invoke(field.text);
 			GameHarness.Press("OKButton");
 			GameHarness.Press("AutoFlipButton");
 			Assert.True(WaitFor(() => !ev.gameObject.activeInHierarchy, 30f));

@@ -16,7 +16,6 @@ public class TutorialTests
 			if (f.enabled && f.interactable)
 			{
 				f.text = text;
-				f.onEndEdit.Invoke(text);
 				Engine.Run(1.5f);
 				return;
 			}
