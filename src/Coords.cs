@@ -38,12 +38,16 @@ public struct Coords : IEquatable<Coords>
     }
 
     /// <summary>
-    /// Only a single step to one of the four sides gives a direction; any other delta, zero
-    /// included, returns false with Direction.None.
+    /// A single step to one of the four sides gives its direction, and no step gives
+    /// Direction.None (standing still); any other delta returns false.
     /// </summary>
     public static bool CoordsToDirection(Coords delta, out Direction direction)
     {
         direction = Direction.None;
+        if (delta == new Coords(0, 0))
+        {
+            return true;
+        }
         for (int i = 0; i < _sideCoords.Length; i++)
         {
             if (_sideCoords[i] == delta)

@@ -26,7 +26,8 @@ public class SaveAndMenusTests
 	}
 
 	// Year, hero, every node (type, shown, cleared, loot, quest, characters) and the quests; with
-	// nodeBytes also what each node saves (towns left out: a load rebuilds their type and mates).
+	// nodeBytes also what each node saves (of towns only the next tribute year: a load rebuilds
+	// their type and mates).
 	static string State(bool nodeBytes)
 	{
 		GameManager g = GameManager.Instance;
@@ -46,6 +47,8 @@ public class SaveAndMenusTests
 						sb.Append(" | " + Who(c));
 					if (nodeBytes && !(n is Town))
 						sb.Append(" " + Bytes(n.SaveObjects) + " " + Bytes(n.SaveConnections));
+					else if (n is Town)
+						sb.Append(" tribute " + Bytes(n.GetComponent<LootProducer>().Save));
 					sb.AppendLine();
 				}
 		}
