@@ -835,6 +835,11 @@ public class GameManager : MonoBehaviour
             writer.Write(Player.HomeTown.transform.position.x);
             writer.Write(Player.HomeTown.transform.position.y);
         }
+
+        foreach (LootProducer tribute in GetTributeProducers())
+        {
+            tribute.Save(writer);
+        }
     }
 
     public void LoadConnections(BinaryReader reader)
@@ -857,6 +862,35 @@ public class GameManager : MonoBehaviour
         }
 
         QuestManager.LoadConnections();
+
+        foreach (LootProducer tribute in GetTributeProducers())
+        {
+            tribute.Load(reader);
+        }
+    }
+
+    /// <summary>
+    /// The towns' tribute producers in grid order. Their next tribute years are saved again after
+    /// the connections: loading rebuilds each town's type, which restarts its countdown.
+    /// </summary>
+    List<LootProducer> GetTributeProducers()
+    {
+        List<LootProducer> producers = new List<LootProducer>();
+        for (int i = 0; i < World.WorldAreas.Length; i++)
+        {
+            WorldArea area = World.WorldAreas[i];
+            for (int y = 0; y < area.WorldHeight; y++)
+            {
+                for (int x = 0; x < area.WorldWidth; x++)
+                {
+                    if (area.GetNodeAt(x, y) is Town)
+                    {
+                        producers.Add(area.GetNodeAt(x, y).GetComponent<LootProducer>());
+                    }
+                }
+            }
+        }
+        return producers;
     }
 
     /// <summary>
