@@ -1,4 +1,5 @@
 using System.Collections;
+using I2.Loc;
 using UnityEngine;
 
 /// <summary>
@@ -76,7 +77,16 @@ public class CalloutHost : MonoBehaviour
 		}
 		Destroy(callout.gameObject);
 
-		player.ReceiveLoot(loot);
+		// Without a free hand the item stays on the player's node, where loot waits to be picked up.
+		if (player.GetAvailableLootIndex(loot) < 0)
+		{
+			GameManager.Instance.Toaster.Show(ScriptLocalization.Get("Hands Full"), ScriptLocalization.Get("Hands Full Message"), null, string.Empty, false);
+			player.HostNode.AddLoot(loot);
+		}
+		else
+		{
+			player.ReceiveLoot(loot);
+		}
 		_giving--;
 	}
 }

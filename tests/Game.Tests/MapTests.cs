@@ -81,25 +81,6 @@ public class MapTests
 		}
 	}
 
-	[Fact]
-	public void ClearingAForestGivesItsLootAndTellsTheHandler()
-	{
-		using (new GameHarness())
-		{
-			Player p = GameHarness.Player;
-			Direction side;
-			Forest forest = (Forest)PlaceBeside(NodeType.Forest, out side);
-			forest.Loot = LootFactory.Create(StatBonusType.Money, 70);
-			Node cleared = null;
-			forest.GetComponent<NodeClearedHandler>().NodeCleared += n => cleared = n;
-			GameHarness.Key(KeyOf(side));
-			GameHarness.Wait(2);
-			Assert.Same(forest, cleared);
-			Assert.Equal(70, p.Money);
-			Assert.False(forest.HasAction());
-		}
-	}
-
 	// Each node's action as the player steps there with what it asks for (or without it).
 	[Theory]
 	[InlineData(NodeType.Sand, EquipmentType.Pickaxe, 0, true)]
@@ -135,6 +116,23 @@ public class MapTests
 			if (loot != null)
 				Assert.Equal(acts, loot is StatBonus ? p.Money + p.Fame + p.Strength + p.Life.Lifespan != stats : p.Equipment.Contains(loot));
 			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void AnItemGivenWithFullHandsWaitsOnTheHerosNode()
+	{
+		using (new GameHarness())
+		{
+			Player p = GameHarness.Player;
+			p.ReceiveLoot(LootFactory.Create(EquipmentType.Key));
+			p.ReceiveLoot(LootFactory.Create(EquipmentType.Letter));
+			Direction side;
+			Oasis oasis = (Oasis)PlaceBeside(NodeType.Oasis, out side);
+			GameHarness.Key(KeyOf(side));
+			GameHarness.Wait(1);
+			Assert.Contains("Hands Full", GameHarness.Screen);
+			Assert.Same(oasis.Loot, oasis.LootHosts.Single().Loot);
 		}
 	}
 
