@@ -39,7 +39,7 @@ public static class MapPicture
         List<string> occupants = new List<string>();
 
         sb.Append("     ");
-        for (int x = cx - halfWidth; x <= cx + halfWidth; x++) sb.Append(x.ToString().PadLeft(4));
+        for (int x = cx - halfWidth; x <= cx + halfWidth; x++) sb.Append(x.ToString().PadLeft(4)).Append(' ');
         sb.Append('\n');
         for (int y = cy + halfHeight; y >= cy - halfHeight; y--)
         {
@@ -51,12 +51,12 @@ public static class MapPicture
                 Node node = NodeAt(world, p, out area);
                 if (node == null)
                 {
-                    sb.Append("   .");
+                    sb.Append("   . ");
                     continue;
                 }
                 if (area.Clouds != null && !area.Clouds.IsOpen(p))
                 {
-                    sb.Append("  ~~");
+                    sb.Append("  ~~ ");
                     continue;
                 }
                 string typeName = node.type.ToString();
