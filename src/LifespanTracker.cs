@@ -2,12 +2,14 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Ages with GameManager.YearChanged: Age is the current year minus BirthYear. Whenever the remaining
-/// life changes and has run out, LifespanReached is raised, unless Immortal.
+/// Ages with GameManager.YearChanged: Age is the current year minus BirthYear, or 0 if Ageless (monsters
+/// and bosses, whose life only combat takes). Whenever the remaining life changes and has run out,
+/// LifespanReached is raised, unless Immortal.
 /// </summary>
 public class LifespanTracker : MonoBehaviour {
   [SerializeField] private int _lifespan;
   public bool Immortal;
+  public bool Ageless;
 
   public event Action<int> RemainingLifeChanged;
   public event Action<LifespanTracker> LifespanReached;
@@ -29,7 +31,7 @@ public class LifespanTracker : MonoBehaviour {
 
   public int Age {
     get {
-      return GameManager.Instance.CurrentYear - BirthYear;
+      return Ageless ? 0 : GameManager.Instance.CurrentYear - BirthYear;
     }
   }
 

@@ -183,4 +183,22 @@ public class TravelAndQuestTests
 			AssertFame(1000 * area.Difficulty);
 		}
 	}
+
+	[Fact]
+	public void YearsPassingWithNoFightClearNoLairCompleteNoQuestAndKillNoBoss()
+	{
+		using (new GameHarness(seed: 5))
+		{
+			P.ReceiveLoot(LootFactory.Create(StatBonusType.Strength, 100));
+			P.ReceiveLoot(LootFactory.Create(StatBonusType.Lifespan, 1000));
+			GameHarness.Key(KeyCode.Space);
+			GameHarness.Press("OKButton");
+			Character boss = P.HostWorldArea.Boss;
+			for (int i = 0; i < 5; i++)
+				GameHarness.Game.AdvanceGeneration();
+			Assert.False(boss.Dead);
+			Assert.All(W.WorldAreas.SelectMany(a => a.FindNodes(NodeType.Lair)), l => Assert.False(((Lair)l).Enterable));
+			Assert.All(W.WorldAreas.SelectMany(a => a.Quests), q => Assert.False(q.Complete));
+		}
+	}
 }
