@@ -190,6 +190,7 @@ public class GameManager : MonoBehaviour
         {
             DataBinding.SetSourceInChildren(FamePanel.transform.parent, Player);
         }
+        DataBinding.SetSourceInChildren(Sidebar.transform, Player);
         Player.ReportPropertyValues();
 
         SaveGame();

@@ -217,4 +217,16 @@ public class MapTests
 			Assert.Contains("Fame_Text: \"35\"", GameHarness.Screen);
 		}
 	}
+
+	[Fact]
+	public void ThePlayerPageFollowsTheHerosStats()
+	{
+		using (new GameHarness())
+		{
+			Player p = GameHarness.Player;
+			GameHarness.Press("PlayerTab");
+			p.ReceiveLoot(LootFactory.Create(StatBonusType.Strength, 4));
+			Assert.Contains("PlayerPage/Strength: \"" + p.Strength + "\"", GameHarness.Screen);
+		}
+	}
 }
