@@ -220,6 +220,7 @@ public class SaveAndMenusTests
 				Assert.NotEqual(english, GameHarness.Screen);
 				Assert.Contains("NodePage/NameText: \"" + GameHarness.Player.HostNode.GetName() + "\"", GameHarness.Screen);
 				Assert.DoesNotContain("NodePage/NameText: \"" + GameHarness.Player.HostNode.GetName() + "\"", english);
+				Assert.Contains("PlayerTab/Text: \"Joueur\"", GameHarness.Screen);
 				GameHarness.Press("Language English");
 				GameHarness.Click(home, 1);
 				Assert.Equal(english, GameHarness.Screen);

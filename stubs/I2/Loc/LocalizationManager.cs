@@ -2,6 +2,7 @@
 // Assets/Resources/Localization/Terms (tab-separated: a header "Term<TAB>Language...", then one
 // term a line with a column per language; "\n" in a text stands for a line break) and answers
 // the terms in the current language. A term the table lacks comes back as the term itself.
+// Setting the current language raises OnLocalizeEvent, which the Localize components answer.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,6 +17,8 @@ namespace I2.Loc
 		static Dictionary<string, string[]> _terms;
 		static int _languageIndex;
 
+		public static event Action OnLocalizeEvent;
+
 		public static string CurrentLanguage
 		{
 			get
@@ -27,7 +30,11 @@ namespace I2.Loc
 			{
 				int index = FindLanguage(value, true);
 				if (index >= 0)
+				{
 					_languageIndex = index;
+					if (OnLocalizeEvent != null)
+						OnLocalizeEvent();
+				}
 			}
 		}
 
