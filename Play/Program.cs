@@ -14,9 +14,13 @@ public static class Program
     // Game time run after each command, so that short animations end.
     const float SettleSeconds = 1.5f;
 
+    // Frames over which `drag` moves the pointer: well within the half second in which a press
+    // must start to move to pan.
+    const int DragFrames = 10;
+
     const string Help =
-        "Commands: key <KeyCode> | click <x> <y> | hold <x> <y> | rclick <x> <y> | press <button name or path>\n" +
-        "          type <text> | wait <seconds> | show | quit   (x, y are world positions)";
+        "Commands: key <KeyCode> | click <x> <y> | hold <x> <y> | rclick <x> <y> | drag <x1> <y1> <x2> <y2>\n" +
+        "          press <button name or path> | type <text> | wait <seconds> | show | quit   (x, y are world positions)";
 
     public static int Main(string[] args)
     {
@@ -114,6 +118,9 @@ public static class Program
             case "rclick":
                 Pointer(rest, 1, 0.1f);
                 break;
+            case "drag":
+                Drag(rest);
+                break;
             case "press":
                 if (!Engine.Press(rest))
                 {
@@ -155,6 +162,29 @@ public static class Program
         Engine.MouseDown(button);
         Engine.Run(holdSeconds);
         Engine.MouseUp(button);
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// Presses the left button over the first world point and moves the pointer, over some frames,
+    /// to where the second one was on the screen, so the map follows it; then releases it.
+    /// </summary>
+    static void Drag(string arguments)
+    {
+        string[] parts = arguments.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length < 4) throw new FormatException("expected <x1> <y1> <x2> <y2>");
+        Vector2 start = new Vector2(ParseFloat(parts[0]), ParseFloat(parts[1]));
+        Vector3 from = Camera.main.WorldToScreenPoint(start);
+        Vector3 to = Camera.main.WorldToScreenPoint(new Vector2(ParseFloat(parts[2]), ParseFloat(parts[3])));
+        Engine.SetMouseWorldPosition(start);
+        Engine.MouseDown(0);
+        Engine.Step();
+        for (int i = 1; i <= DragFrames; i++)
+        {
+            Engine.SetMouseWorldPosition(Camera.main.ScreenToWorldPoint(Vector3.Lerp(from, to, (float)i / DragFrames)));
+            Engine.Step();
+        }
+        Engine.MouseUp(0);
         Engine.Step();
     }
 

@@ -42,6 +42,23 @@ public sealed class GameHarness : IDisposable
 		Engine.Run(1.5f);
 	}
 
+	// Play's `drag`: the map follows the pointer from one world point to where the other was.
+	public static void Drag(Vector2 from, Vector2 to)
+	{
+		Vector3 start = Camera.main.WorldToScreenPoint(from);
+		Vector3 end = Camera.main.WorldToScreenPoint(to);
+		Engine.SetMouseWorldPosition(from);
+		Engine.MouseDown(0);
+		Engine.Step();
+		for (int i = 1; i <= 10; i++)
+		{
+			Engine.SetMouseWorldPosition(Camera.main.ScreenToWorldPoint(Vector3.Lerp(start, end, i / 10f)));
+			Engine.Step();
+		}
+		Engine.MouseUp(0);
+		Engine.Run(1.5f);
+	}
+
 	public static void Press(string button)
 	{
 		if (!Engine.Press(button))

@@ -93,6 +93,7 @@ public class TutorialTests
 		{
 			FollowTutorial1();
 			Ok();
+			Assert.Equal(1, GameHarness.Game.BuildBar.transform.Find("BuildButtons").childCount);
 			GameHarness.Press("Farm");
 			Town town = GameHarness.Player.HostWorldArea.Towns[0];
 			Assert.Equal(800, GameHarness.Player.Money);
@@ -102,8 +103,10 @@ public class TutorialTests
 			Assert.Contains("GoalPanel/Text: \"Goal: find 1000 gold\"", GameHarness.Screen);
 			Key(KeyCode.UpArrow);
 			Key(KeyCode.DownArrow);             // two years on: QUESTS
+			GameHarness.Wait(1);
 			Ok();
-			GameHarness.Wait(3);                // PLANNING AHEAD: the view moves back from the ruin
+			GameHarness.Wait(2);                // PLANNING AHEAD: the view is back from the ruin
+			GameHarness.Drag(new Vector2(4, -1), new Vector2(0, -1));
 			Assert.Contains("Title: \"PLAYER FOCUS\"", GameHarness.Screen);
 			GameHarness.Press("PlayerTab");
 			foreach (KeyCode key in new[] { KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.LeftArrow, KeyCode.LeftArrow })
