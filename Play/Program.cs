@@ -174,14 +174,15 @@ public static class Program
         string[] parts = arguments.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length < 4) throw new FormatException("expected <x1> <y1> <x2> <y2>");
         Vector2 start = new Vector2(ParseFloat(parts[0]), ParseFloat(parts[1]));
-        Vector3 from = Camera.main.WorldToScreenPoint(start);
-        Vector3 to = Camera.main.WorldToScreenPoint(new Vector2(ParseFloat(parts[2]), ParseFloat(parts[3])));
+        Vector2 end = new Vector2(ParseFloat(parts[2]), ParseFloat(parts[3]));
+        Vector2 camera = Camera.main.transform.position;
         Engine.SetMouseWorldPosition(start);
         Engine.MouseDown(0);
         Engine.Step();
         for (int i = 1; i <= DragFrames; i++)
         {
-            Engine.SetMouseWorldPosition(Camera.main.ScreenToWorldPoint(Vector3.Lerp(from, to, (float)i / DragFrames)));
+            // The camera moves under the pointer: the same screen point is as far off in the world.
+            Engine.SetMouseWorldPosition(Vector2.Lerp(start, end, (float)i / DragFrames) + (Vector2)Camera.main.transform.position - camera);
             Engine.Step();
         }
         Engine.MouseUp(0);

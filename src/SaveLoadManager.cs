@@ -36,11 +36,6 @@ public static class SaveLoadManager
         _log.AppendLine(message);
     }
 
-    public static bool HasGame(int saveSlotIndex)
-    {
-        return File.Exists(GetGamePath(saveSlotIndex));
-    }
-
     /// <summary>
     /// Writes to a temporary file first, so a failed save never leaves a broken game behind.
     /// </summary>

@@ -1,4 +1,4 @@
-// Part of the plain stand-in of the Unity engine: renderers, Camera, Animator, AudioSource (they hold values; nothing is drawn or played).
+// Part of the plain stand-in of the Unity engine: renderers, Camera, Animator, AudioSource (nothing is drawn or played).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -74,8 +74,6 @@ namespace UnityEngine
         /// <summary>Screen pixels to world; z of the result is the camera's z plus position.z.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position) { return ScreenToWorld(this, position); }
 
-        public Vector3 WorldToScreenPoint(Vector3 position) { return WorldToScreen(this, position); }
-
         internal static Vector3 ScreenToWorld(Camera camera, Vector3 position)
         {
             Vector3 c = Centre(camera);
@@ -97,10 +95,8 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> _parameters = new Dictionary<string, bool>();
-
-        public void SetBool(string name, bool value) { _parameters[name] = value; }
-        public void SetTrigger(string name) { _parameters[name] = true; }
+        public void SetBool(string name, bool value) { }
+        public void SetTrigger(string name) { }
     }
 
     public class AudioSource : Behaviour

@@ -45,14 +45,13 @@ public sealed class GameHarness : IDisposable
 	// Play's `drag`: the map follows the pointer from one world point to where the other was.
 	public static void Drag(Vector2 from, Vector2 to)
 	{
-		Vector3 start = Camera.main.WorldToScreenPoint(from);
-		Vector3 end = Camera.main.WorldToScreenPoint(to);
+		Vector2 camera = Camera.main.transform.position;
 		Engine.SetMouseWorldPosition(from);
 		Engine.MouseDown(0);
 		Engine.Step();
 		for (int i = 1; i <= 10; i++)
 		{
-			Engine.SetMouseWorldPosition(Camera.main.ScreenToWorldPoint(Vector3.Lerp(start, end, i / 10f)));
+			Engine.SetMouseWorldPosition(Vector2.Lerp(from, to, i / 10f) + (Vector2)Camera.main.transform.position - camera);
 			Engine.Step();
 		}
 		Engine.MouseUp(0);

@@ -149,7 +149,7 @@ public class SaveAndMenusTests
 			GameHarness.Key(KeyCode.Space);
 
 			Assert.True(p.Dead);
-			Assert.False(SaveLoadManager.HasGame(0));
+			Assert.False(File.Exists(Path.Combine(h.DataPath, "save0.dat")));
 			string screen = GameHarness.Screen;
 			Assert.Contains("GameOverMenu/StatsPanel/Total Years: \"" + GameHarness.Game.CurrentYear + "\"", screen);
 			Assert.Contains("GameOverMenu/StatsPanel/Total Money: \"700\"", screen);

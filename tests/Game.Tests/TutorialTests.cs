@@ -8,7 +8,7 @@ public class TutorialTests
 	static void Ok() { GameHarness.Press("OKButton"); }
 	static void Key(KeyCode key) { GameHarness.Key(key); }
 
-	// Play's `type`: the first active input field gets the text and its end-edit call.
+	// Play's `type`: the first active input field gets the text.
 	static void Type(string text)
 	{
 		foreach (InputField f in UnityEngine.Object.FindObjectsOfType<InputField>())
