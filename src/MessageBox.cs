@@ -19,6 +19,8 @@ public class MessageBox : MonoBehaviour
 		public string ButtonText;
 		public bool Passive;
 		public bool ShowNameInputPanel;
+		public Loot[] Traits;
+		public MessageBoxOptionSelected OnOptionSelected;
 	}
 
 	public Sprite[] Icons;
@@ -37,6 +39,8 @@ public class MessageBox : MonoBehaviour
 	private Text _buttonText;
 	private GameObject _nameInputPanel;
 	private InputField _nameInput;
+	private GameObject _traitChoicePanel;
+	private LootView[] _traitViews;
 
 	public static event MessageBoxClosed Closed;
 
@@ -87,6 +91,8 @@ public class MessageBox : MonoBehaviour
 		_buttonText = _button.GetComponentInChildren<Text>(true);
 		_nameInputPanel = _panel.transform.Find("NameInputPanel").gameObject;
 		_nameInput = _nameInputPanel.GetComponentInChildren<InputField>(true);
+		_traitChoicePanel = _panel.transform.Find("TraitChoicePanel").gameObject;
+		_traitViews = _traitChoicePanel.GetComponentsInChildren<LootView>(true);
 		_panel.SetActive(false);
 		ShowNext();
 	}
@@ -127,6 +133,20 @@ public class MessageBox : MonoBehaviour
 		box.Message = message;
 		box.Icon = icon;
 		box.Passive = true;
+		Add(box);
+	}
+
+	/// <summary>
+	/// A box that shows a new trait beside the two carried ones, with a button on each carried one
+	/// in place of OK. Picking one closes the box and passes its index (0 or 1) to onOptionSelected.
+	/// </summary>
+	public static void ShowTraitChoice(string title, string message, Equipment trait, Equipment trait1, Equipment trait2, MessageBoxOptionSelected onOptionSelected)
+	{
+		BoxInfo box = new BoxInfo();
+		box.Title = title;
+		box.Message = message;
+		box.Traits = new Loot[] { trait, trait1, trait2 };
+		box.OnOptionSelected = onOptionSelected;
 		Add(box);
 	}
 
@@ -197,6 +217,16 @@ public class MessageBox : MonoBehaviour
 		Close();
 	}
 
+	/// <summary>
+	/// Wired to the buttons of the trait choice.
+	/// </summary>
+	public void OnOptionClicked(int optionIndex)
+	{
+		MessageBoxOptionSelected handler = _current.OnOptionSelected;
+		Close();
+		handler(optionIndex);
+	}
+
 	private static void Add(BoxInfo box)
 	{
 		_lastAdded = box;
@@ -242,13 +272,19 @@ public class MessageBox : MonoBehaviour
 		_icon.enabled = box.Icon != null;
 		// Only a box with a button blocks the map below it.
 		_blocker.SetActive(!box.Passive);
-		_button.SetActive(!box.Passive);
+		_button.SetActive(!box.Passive && box.Traits == null);
 		_buttonText.text = box.ButtonText != null ? box.ButtonText : I2.Loc.ScriptLocalization.Get("OK");
 		_nameInputPanel.SetActive(box.ShowNameInputPanel);
 		if (box.ShowNameInputPanel)
 		{
 			_nameInput.ActivateInputField();
 		}
+		_traitChoicePanel.SetActive(box.Traits != null);
 		_panel.SetActive(true);
+		// The trait views wake when the panel shows, so they are given their traits after.
+		for (int i = 0; box.Traits != null && i < _traitViews.Length; i++)
+		{
+			_traitViews[i].SetTargetValue(box.Traits[i]);
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using I2.Loc;
 
 /// <summary>
 /// The hero the player controls. Each new generation starts again from the strength, damage, armor
@@ -40,7 +41,8 @@ public class Player : Hero {
   }
 
   /// <summary>
-  /// Puts the trait into a free trait slot, or in place of the weaker (cheaper) of the two carried.
+  /// Puts the trait into a free trait slot; with both full, a message box waits for the player to
+  /// pick the carried trait it replaces. The wait goes on frame by frame, so also at timeScale 0.
   /// </summary>
   public Coroutine ChooseTraitToReplace(Equipment trait) {
     return StartCoroutine(DoChooseTraitToReplace(trait));
@@ -49,9 +51,12 @@ public class Player : Hero {
   private IEnumerator DoChooseTraitToReplace(Equipment trait) {
     int index = GetAvailableLootIndex(trait);
     if (index < 0) {
-      index = Trait1.Price <= Trait2.Price ? Trait1Slot : Trait2Slot;
+      string message = string.Format(ScriptLocalization.Get("Replace Trait Message"), trait.GetName(), Trait1.GetName(), Trait2.GetName());
+      MessageBox.ShowTraitChoice(ScriptLocalization.Get("Replace Trait"), message, trait, Trait1, Trait2, option => index = option == 0 ? Trait1Slot : Trait2Slot);
+      while (index < 0) {
+        yield return null;
+      }
     }
     SetEquipment(index, trait);
-    yield break;
   }
 }

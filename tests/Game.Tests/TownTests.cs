@@ -187,18 +187,40 @@ public class TownTests
 			Assert.Equal(300, player.Money);
 			Assert.Equal(50, player.Fame);
 			Assert.Same(item, player.Item1);
+		}
+	}
 
-			// A third trait takes the place of the cheaper one.
-			Equipment cheap = LootFactory.Create(EquipmentType.Guide), dear = LootFactory.Create(EquipmentType.Seer);
-			cheap.Price = 1;
-			dear.Price = 5;
-			player.Trait1 = dear;
-			player.ChooseTraitToReplace(cheap);
-			Assert.Same(cheap, player.Trait2);
-			Equipment third = LootFactory.Create(EquipmentType.Haggler);
-			player.ChooseTraitToReplace(third);
-			Assert.Same(dear, player.Trait1);
+	[Fact]
+	public void AThirdTraitWonInTheCardGameReplacesTheCarriedTraitThePlayerPicks()
+	{
+		using (new GameHarness())
+		{
+			Player player = GameHarness.Player;
+			SetUpMate(true);
+			GameHarness.Press("EnterButton");
+			GameHarness.Press("Option1");
+			MatingGame game = Event.MatingGameTransform.GetComponent<MatingGame>();
+			Assert.True(WaitFor(() => game.SlidingPanel.Open, 10f));
+			GameHarness.Press("OKButton");
+
+			// The child wins three traits: two fill the slots, the third waits, paused, on the pick.
+			FlipCard[] cards = game.GetComponentsInChildren<FlipCard>();
+			Equipment[] won = { LootFactory.Create(EquipmentType.Guide), LootFactory.Create(EquipmentType.Haggler), LootFactory.Create(EquipmentType.Seer) };
+			game.FlipsRemaining = 3;
+			for (int i = 0; i < 3; i++)
+			{
+				cards[i].Loot = won[i];
+				GameHarness.Press(cards[i].name);
+			}
+			Assert.True(WaitFor(() => MessageBox.IsShowing, 10f));
+			GameHarness.Wait(1f);
+			Equipment trait1 = player.Trait1, trait2 = player.Trait2, third = won.Single(t => t != trait1 && t != trait2);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Contains("Message: \"A new trait: " + third.GetName() + ". Both trait slots are full; which trait does it replace, " + trait1.GetName() + " or " + trait2.GetName() + "?\"", GameHarness.Screen);
+			GameHarness.Press("Trait2Choice");
+			Assert.Same(trait1, player.Trait1);
 			Assert.Same(third, player.Trait2);
+			Assert.Equal(1f, Time.timeScale);
 		}
 	}
 }
