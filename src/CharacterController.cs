@@ -66,7 +66,7 @@ public abstract class CharacterController : MonoBehaviour {
     bool result = false;
     Direction moveDirection;
 
-    // Coords that are not a single-step offset fail CoordsToDirection and return false.
+    // Coords that are neither the own cell nor a single-step offset fail CoordsToDirection and return false.
     if (Coords.CoordsToDirection(coords - _character.WorldAreaCoords, out moveDirection) && CanMoveInDiection(moveDirection)) {
       result = true;
     }
