@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.IO;
 using I2.Loc;
 
 /// <summary>
@@ -69,6 +70,18 @@ public class Oasis : Water
         // Each new generation refills the oasis.
         _clearedHandler.Cleared = false;
         Loot = LootFactory.RandomItem(LootCategory.Item,1);
+    }
+
+    public override void SaveObjects(BinaryWriter writer)
+    {
+        base.SaveObjects(writer);
+        LootFactory.Save(Loot, writer);
+    }
+
+    public override void LoadObjects(BinaryReader reader)
+    {
+        base.LoadObjects(reader);
+        Loot = LootFactory.Load(reader);
     }
 
     public override string GetName()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using I2.Loc;
 using UnityEngine;
@@ -101,6 +102,37 @@ public class SaveAndMenusTests
 			finally
 			{
 				Engine.LogWriter = writer;
+			}
+		}
+	}
+
+	[Fact]
+	public void AnOasisNotDugGivesItsItemAfterAContinue()
+	{
+		using (GameHarness h = new GameHarness(seed: 2))
+		{
+			Player p = GameHarness.Player;
+			Direction side = new[] { Direction.West, Direction.North, Direction.East, Direction.South }.First(d => {
+				Node n = p.HostWorldArea.GetNodeAt(p.WorldAreaCoords + d);
+				return n != null && (n.type == NodeType.Empty || n.type == NodeType.BuildLocation);
+			});
+			Oasis oasis = (Oasis)p.HostWorldArea.PlaceNode(NodeType.Oasis, p.WorldAreaCoords + side);
+			oasis.OnNewGenerationStarted();
+			string loot = Bytes(w => LootFactory.Save(oasis.Loot, w));
+			SaveLoadManager.SaveGame(0, new GameSaveInfo { PlayerRigIndices = new sbyte[0], PlayerRigColors = new Color32[0] });
+
+			using (h.Restart())
+			{
+				p = GameHarness.Player;
+				oasis = (Oasis)p.HostWorldArea.GetNodeAt(p.WorldAreaCoords + side);
+				Assert.Equal(loot, Bytes(w => LootFactory.Save(oasis.Loot, w)));
+				int year = GameHarness.Game.CurrentYear;
+				GameHarness.Key(new[] { KeyCode.LeftArrow, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.DownArrow }[(int)side - 1]);
+				GameHarness.Wait(3);
+				Assert.Same(oasis, p.HostNode);
+				Assert.True(oasis.GetComponent<NodeClearedHandler>().Cleared);
+				Assert.Empty(Engine.Errors);
+				Assert.Equal(year + 1, GameHarness.Game.CurrentYear);
 			}
 		}
 	}
