@@ -9,10 +9,10 @@ public class MapTests
 
 	static readonly KeyCode[] Keys = { KeyCode.LeftArrow, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.DownArrow };
 
-	static KeyCode KeyOf(Direction d) { return Keys[(int)d - 1]; }
+	internal static KeyCode KeyOf(Direction d) { return Keys[(int)d - 1]; }
 
 	// A node of the type on a plain side cell of the player, its generation started.
-	static Node PlaceBeside(NodeType type, out Direction side, bool startGeneration = true)
+	internal static Node PlaceBeside(NodeType type, out Direction side, bool startGeneration = true)
 	{
 		Player p = GameHarness.Player;
 		side = Sides.First(d => {

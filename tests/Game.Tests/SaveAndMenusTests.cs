@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using I2.Loc;
 using UnityEngine;
@@ -67,19 +66,11 @@ public class SaveAndMenusTests
 			Player p = GameHarness.Player;
 			p.ReceiveLoot(LootFactory.Create(EquipmentType.Battleaxe1));
 			// A forest on a free side cell, with money lying on it: stepping there takes both.
-			Direction side = Direction.None;
-			foreach (Direction d in new[] { Direction.West, Direction.North, Direction.East, Direction.South })
-			{
-				Node n = p.HostWorldArea.GetNodeAt(p.WorldAreaCoords + d);
-				if (side == Direction.None && n != null && (n.type == NodeType.Empty || n.type == NodeType.BuildLocation))
-					side = d;
-			}
-			Node forest = p.HostWorldArea.PlaceNode(NodeType.Forest, p.WorldAreaCoords + side);
-			forest.OnNewGenerationStarted();
+			Direction side;
+			Node forest = MapTests.PlaceBeside(NodeType.Forest, out side);
 			forest.AddLoot(LootFactory.Create(StatBonusType.Money, 300));
-			p.Controller.RefreshPossibleMoves();
 			int money = p.Money;
-			GameHarness.Key(new[] { KeyCode.LeftArrow, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.DownArrow }[(int)side - 1]);
+			GameHarness.Key(MapTests.KeyOf(side));
 			Assert.Same(forest, p.HostNode);
 			Assert.True(p.Money >= money + 300);
 			Assert.True(forest.GetComponent<NodeClearedHandler>().Cleared);
@@ -112,12 +103,8 @@ public class SaveAndMenusTests
 		using (GameHarness h = new GameHarness(seed: 2))
 		{
 			Player p = GameHarness.Player;
-			Direction side = new[] { Direction.West, Direction.North, Direction.East, Direction.South }.First(d => {
-				Node n = p.HostWorldArea.GetNodeAt(p.WorldAreaCoords + d);
-				return n != null && (n.type == NodeType.Empty || n.type == NodeType.BuildLocation);
-			});
-			Oasis oasis = (Oasis)p.HostWorldArea.PlaceNode(NodeType.Oasis, p.WorldAreaCoords + side);
-			oasis.OnNewGenerationStarted();
+			Direction side;
+			Oasis oasis = (Oasis)MapTests.PlaceBeside(NodeType.Oasis, out side);
 			string loot = Bytes(w => LootFactory.Save(oasis.Loot, w));
 			SaveLoadManager.SaveGame(0, new GameSaveInfo { PlayerRigIndices = new sbyte[0], PlayerRigColors = new Color32[0] });
 
@@ -127,7 +114,7 @@ public class SaveAndMenusTests
 				oasis = (Oasis)p.HostWorldArea.GetNodeAt(p.WorldAreaCoords + side);
 				Assert.Equal(loot, Bytes(w => LootFactory.Save(oasis.Loot, w)));
 				int year = GameHarness.Game.CurrentYear;
-				GameHarness.Key(new[] { KeyCode.LeftArrow, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.DownArrow }[(int)side - 1]);
+				GameHarness.Key(MapTests.KeyOf(side));
 				GameHarness.Wait(3);
 				Assert.Same(oasis, p.HostNode);
 				Assert.True(oasis.GetComponent<NodeClearedHandler>().Cleared);
