@@ -168,6 +168,10 @@ public class CharacterRig : MonoBehaviour {
   }
 
   public void Load(BinaryReader reader) {
+    // Can be called before Awake has run, so renderers are fetched on demand.
+    if (_partSpriteRenderers == null) {
+      Awake();
+    }
     sbyte[] indices = LoadIndices(reader);
     Color32[] colors = LoadColors(reader);
     SetParts(indices, colors);

@@ -14,9 +14,9 @@ public abstract class DataBinding<T> : DataBinding
 		{
 			// A null value passes the check, so SetTargetValue receives default handling for null;
 			// any other mismatched type is logged instead of cast.
-			if (value == null || value is T || value.GetType().IsAssignableFrom(typeof(T)))
+			if (value == null || value is T || typeof(T).IsAssignableFrom(value.GetType()))
 			{
-				SetTargetValue((T)value);
+				SetTargetValue(value == null ? default(T) : (T)value);
 				if (Scaler != null)
 				{
 					Scaler.Pulse();

@@ -448,9 +448,9 @@ public class DoomTower : Town
     public override void SaveObjects(BinaryWriter writer)
     {
         base.SaveObjects(writer);
-        // Stored as bytes, and values are clamped to 15 and 30 when loading. A negative count
-        // would wrap when written this way.
-        writer.Write((byte)GenerationsToDoom);
+        // Stored as bytes, and values are clamped to 15 and 30 when loading. A negative count is
+        // saved as 0, which still counts as broken.
+        writer.Write((byte)Mathf.Max(GenerationsToDoom, 0));
         writer.Write((byte)MeteorTimer);
     }
 

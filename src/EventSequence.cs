@@ -299,9 +299,12 @@ public abstract class EventSequence : MonoBehaviour
 			_movingCount--;
 		}
 		
-		_runCoroutines [character] = StartCoroutine (DoRunCharacter(character, from, to, speed));
+		Coroutine run = StartCoroutine (DoRunCharacter(character, from, to, speed));
+		// A run already at its target ends at once and removes its entry, so it is not stored.
+		if (_runCoroutines.ContainsKey (character))
+			_runCoroutines [character] = run;
 
-		return _runCoroutines [character];
+		return run;
 	}
 
 	/// <summary>

@@ -77,6 +77,7 @@ public class EventView : MonoBehaviour
 		} else 
 		{
 			Debug.LogWarning ("Sequence for Event Type " + type + " not found.");
+			Active = false;
 		}
 			
 	}

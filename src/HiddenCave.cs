@@ -24,6 +24,12 @@ public class HiddenCave : ClearableNode {
         GameManager.Instance.YearChanged += OnYearChanged;
     }
 
+    protected override void OnDestroy()
+    {
+        GameManager.Instance.YearChanged -= OnYearChanged;
+        base.OnDestroy();
+    }
+
     public override void Initialize()
     {
         base.Initialize();
@@ -52,6 +58,7 @@ public class HiddenCave : ClearableNode {
 
     void OnDiscoveryComplete(IActionable action)
     {
+        GameManager.Instance.SpecialEventManager.ActionComplete -= OnDiscoveryComplete;
         ReportActionComplete();
     }
 

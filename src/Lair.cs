@@ -33,6 +33,12 @@ public class Lair : Node
         GameManager.Instance.YearChanged += OnYearChanged;
     }
 
+    protected override void OnDestroy()
+    {
+        GameManager.Instance.YearChanged -= OnYearChanged;
+        base.OnDestroy();
+    }
+
     protected override string[] GetDescriptionArgs()
     {
         return new string[] { SpawnDelay.ToString() };

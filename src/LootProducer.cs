@@ -154,6 +154,7 @@ public class LootProducer : MonoBehaviour
             if(lootHostIndex >= 0 && lootHostIndex < _node.LootHosts.Count)
             {
                 _lootHost = _node.LootHosts[lootHostIndex];
+                _lootHost.Destroyed += OnLootDestroyed;
             }
         }
     }

@@ -86,8 +86,8 @@ public class NodeClearedHandler : MonoBehaviour
 	{
 		_variationIndex = reader.ReadByte();
 		_cleared = reader.ReadBoolean();
-		// Loading assumes the sprite arrays are already set before this runs.
-		_initialized = true;
+		// As in Initialize, sprites are touched only when both sets are already there.
+		_initialized = InitialSprites != null && ClearedSprites != null && InitialSprites.Length > 0 && ClearedSprites.Length > 0;
 		RefreshSprite();
 	}
 }

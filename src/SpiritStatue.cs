@@ -14,6 +14,12 @@ public class SpiritStatue : ClearableNode
         GameManager.Instance.YearChanged += OnYearChanged;
     }
 
+    protected override void OnDestroy()
+    {
+        GameManager.Instance.YearChanged -= OnYearChanged;
+        base.OnDestroy();
+    }
+
     public override void DoAction()
     {
         // During TurnStarting the action plays the special discovery event, and completion waits
@@ -31,6 +37,7 @@ public class SpiritStatue : ClearableNode
 
     void OnDiscoveryComplete(IActionable obj)
     {
+        GameManager.Instance.SpecialEventManager.ActionComplete -= OnDiscoveryComplete;
         ReportActionComplete();
     }
 

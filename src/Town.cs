@@ -107,6 +107,11 @@ public class Town : Node {
 		_ownerDeathYear = int.MinValue;
 	}
 
+	protected override void OnDestroy() {
+		GameManager.Instance.YearChanged -= OnYearChanged;
+		base.OnDestroy();
+	}
+
 	private void OnEnable() {
         RefreshMateCountCallout();
     }
@@ -576,7 +581,8 @@ public class Town : Node {
 	    }
         
 	    if (improvedType != null) {
-		    resetMates = true;
+		    // Only a new special type resets the mates; keeping the same one keeps them.
+		    resetMates = improvedType != TownType;
 	    } else {
 		    _townTransformEvent = false;
 		    
@@ -697,6 +703,12 @@ public class Town : Node {
             Owner = ownerNode.Characters[id];
         } else {
             _ownerDeathYear = reader.ReadInt16();
+        }
+        // Mates the Haunted setter made in LoadObjects give way to the saved ones.
+        for (int i = 0; i < Mates.Count; ++i) {
+            if (Mates[i] != null) {
+                Destroy(Mates[i].gameObject);
+            }
         }
         Mates.Clear();
         byte count = reader.ReadByte();

@@ -334,8 +334,8 @@ public class TownEvent : EventSequence
 	public void OnOptionClicked(int index)
 	{
 		// Index 3 means the building. Indices 0 to 2 are mates and only count when the town has
-		// that many. A second click on the mate already selected confirms the choice.
-		if (_interactable && (index < _hostTown.Mates.Count || index == 3))
+		// a mate in that slot. A second click on the mate already selected confirms the choice.
+		if (_interactable && (index < _hostTown.Mates.Count && _hostTown.Mates[index] != null || index == 3))
 		{
 			if (_selectedOption != index)
 			{

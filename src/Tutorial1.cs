@@ -364,6 +364,8 @@ public class Tutorial1 : TutorialSequence
 		_player.MoveComplete -= OnMove6;
 		_player.PropertyChanged -= OnPlayerGotFame;
 		_player.PropertyChanged -= OnPlayerGotTribute;
+		_player.MoveStarted -= OnPlayerMovedToPath;
+		GameManager.Instance.Sidebar.TargetNodeChanged -= OnNodeInpsected;
 
 		if(_combatEvent != null){
 			_combatEvent.SequenceStarted -= OnCombatSequenceStarted;

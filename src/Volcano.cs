@@ -16,6 +16,11 @@ public class Volcano : ClearableNode {
 	    GoActive();
     }
 
+    protected override void OnDestroy() {
+	    GameManager.Instance.YearChanged -= OnYearChanged;
+	    base.OnDestroy();
+    }
+
     public override void Initialize() {
 	    base.Initialize();
 	    _smokeRenderer.sortingOrder = Renderer.sortingOrder + 1;
@@ -85,11 +90,11 @@ public class Volcano : ClearableNode {
 		// Dormancy lasts 20–30 years and an active spell 50–189 years. Both add to the last
 		// eruption year rather than the current one.
 		_eruptionYear += UnityEngine.Random.Range(20, 31);
-		_smokeRenderer.gameObject.SetActive(true);
+		_smokeRenderer.gameObject.SetActive(false);
 	}
 
 	private void GoActive() {
-		_smokeRenderer.gameObject.SetActive(false);
+		_smokeRenderer.gameObject.SetActive(true);
 		Cleared = false;
 		_eruptionYear += UnityEngine.Random.Range(50, 190);
 	}
@@ -103,6 +108,7 @@ public class Volcano : ClearableNode {
 	public override void LoadObjects(BinaryReader reader) {
 		base.LoadObjects(reader);
 		_eruptionYear = reader.ReadInt16();
+		_smokeRenderer.gameObject.SetActive(!Cleared);
 		// Loading reapplies the smoke sort order so the smoke draws above the volcano sprite.
 		_smokeRenderer.sortingOrder = Renderer.sortingOrder + 1;
 	}

@@ -278,13 +278,12 @@ public class World : WorldBase
 				worldAreaList.Add(WorldAreas[i]);
 
 				if(GameManager.Instance.Player && WorldAreas[i] == GameManager.Instance.Player.HostWorldArea)
-					playerCurrentIndex = i;
+					playerCurrentIndex = worldAreaList.Count - 1;
 			}  
 		}
 		// Choose if want to put it Player current WorldArea
 		int index = Random.Range(0, worldAreaList.Count);
-		// playerCurrentIndex indexes WorldAreas, not the filtered list, so it points at the
-		// player's area only while no Volcano area comes before it.
+		// playerCurrentIndex indexes the filtered list, so it points at the player's area.
 		if(bypassToPlayerWorldArea) index = playerCurrentIndex;
 
 		worldAreaList[index].Airships = worldAreaList[index].PlaceNodesRandomly(NodeType.Airship1, 1);

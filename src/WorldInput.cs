@@ -47,6 +47,8 @@ public class WorldInput : MonoBehaviour
     {
         // Clears any press in progress so that enabling again does not continue an old gesture.
         _pointerDown = false;
+        _panZoomActive = false;
+        _targetNode = null;
     }
     void Update()
     {

@@ -142,7 +142,8 @@ public class DoomTowerTests
 					source = area.PlaceNode(NodeType.Volcano, player.WorldAreaCoords + new Coords(0, 2));
 					break;
 			}
-			int year = GameHarness.Game.CurrentYear;
+			int year = GameHarness.Game.CurrentYear, reports = 0;
+			((IActionable)source).ActionComplete += a => reports++;
 			Coords[] empties = area.GetNeighbors(source).Where(n => n.type == NodeType.Empty).Select(n => n.WorldAreaCoords).ToArray();
 			GameHarness.Key(KeyCode.Space);
 			Assert.True(WaitFor(() => MessageBox.IsShowing));
@@ -150,15 +151,27 @@ public class DoomTowerTests
 			Assert.Equal(GameManager.GameState.TurnStarting, GameHarness.Game.State);
 			GameHarness.Press("OKButton");
 			Assert.True(WaitFor(() => GameHarness.Game.State == GameManager.GameState.TurnStarted));
+			// A later special event is not reported as this node's again.
+			GameHarness.Game.SpecialEventManager.DoEvent(SpecialEventManager.SpecialEventType.Kingdom, player.HostNode.gameObject);
+			Assert.True(WaitFor(() => MessageBox.IsShowing));
+			GameHarness.Press("OKButton");
+			Assert.Equal(1, reports);
+			Hero[] mates = source is Town ? ((Town)source).Mates.ToArray() : null;
 			GameHarness.Key(KeyCode.Space);
 			Assert.Equal(year + 2, GameHarness.Game.CurrentYear);
 
 			if (type == "Kingdom")
+			{
 				Assert.Equal("Kingdom", ((Town)source).TownType.name);
+				// The yearly Kingdom check keeps the town's mates.
+				Assert.Equal(mates, ((Town)source).Mates);
+			}
 			if (type == "SpiritStatue")
 				Assert.Same(source, area.Boss.HostNode);
 			if (type == "Eruption")
 			{
+				// Smoke shows while the volcano is active (not cleared), not while it is dormant.
+				Assert.Equal(!((Volcano)source).Cleared, source.GetComponentInChildren<ParticleSystemRenderer>(true).gameObject.activeSelf);
 				Assert.NotEmpty(empties);
 				Assert.All(empties, c => Assert.Equal(NodeType.Water, area.GetNodeAt(c).type));
 			}

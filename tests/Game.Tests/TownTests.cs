@@ -71,6 +71,20 @@ public class TownTests
 	}
 
 	[Fact]
+	public void AnEmptyMateSlotIsNeitherSelectedNorChosen()
+	{
+		using (new GameHarness())
+		{
+			HomeTown.Mates[0] = null;
+			GameHarness.Press("EnterButton");
+			GameHarness.Press("Option1");
+			Assert.True(Event.gameObject.activeInHierarchy);
+			Assert.DoesNotContain("MateInfoView/Title", GameHarness.Screen);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
 	public void MatingGivesTheFlippedCardsToTheNamedChildOfTheNextGeneration()
 	{
 		using (new GameHarness())
