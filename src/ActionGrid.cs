@@ -13,7 +13,7 @@ public class ActionGrid : MonoBehaviour {
 
   public void Refresh() {
     for (int i = 0; i < transform.childCount; i++) {
-      transform.GetChild(i).gameObject.SetActive(_controller.CanMoveInDiection((Direction)(i + 1)));
+      transform.GetChild(i).gameObject.SetActive(_controller.CanMoveInDirection((Direction)(i + 1)));
     }
   }
 }

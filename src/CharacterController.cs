@@ -26,7 +26,7 @@ public abstract class CharacterController : MonoBehaviour {
   }
 
   /// <summary>
-  /// Rebuilds the list of enterable neighbour directions; must run before CanMoveInDiection,
+  /// Rebuilds the list of enterable neighbour directions; must run before CanMoveInDirection,
   /// GetRandomTargetCoords or CanMoveToCoords, which read that list.
   /// </summary>
   public virtual void RefreshPossibleMoves(bool mustMove = false, bool includeBorderPaths = true) {
@@ -58,7 +58,7 @@ public abstract class CharacterController : MonoBehaviour {
   /// Only answers for the list from the last RefreshPossibleMoves call, so it goes stale if the
   /// character or neighbours change.
   /// </summary>
-  public bool CanMoveInDiection(Direction direction) {
+  public bool CanMoveInDirection(Direction direction) {
     return _possibleMoves.Contains(direction);
   }
 
@@ -67,7 +67,7 @@ public abstract class CharacterController : MonoBehaviour {
     Direction moveDirection;
 
     // Coords that are neither the own cell nor a single-step offset fail CoordsToDirection and return false.
-    if (Coords.CoordsToDirection(coords - _character.WorldAreaCoords, out moveDirection) && CanMoveInDiection(moveDirection)) {
+    if (Coords.CoordsToDirection(coords - _character.WorldAreaCoords, out moveDirection) && CanMoveInDirection(moveDirection)) {
       result = true;
     }
 

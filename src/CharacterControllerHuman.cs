@@ -39,7 +39,7 @@ public class CharacterControllerHuman : CharacterController {
         direction = Direction.South;
       }
 
-      if (CanMoveInDiection(direction)) {
+      if (CanMoveInDirection(direction)) {
         TargetNode = _character.HostWorldArea.GetNodeAt(_character.WorldAreaCoords + direction);
 
         //EVENT

@@ -12,7 +12,7 @@ public static class CharacterFactory {
   private static GameObject _thunderstormPrefab;
   private static GameObject _robotPrefab;
   private static CharacterRigPart[] _parts;
-  private static Dictionary<Sprite, sbyte> _spriteIndeces;
+  private static Dictionary<Sprite, sbyte> _spriteIndices;
 
   static CharacterFactory() {
     // Order matters: Hair_Back and the Eyes/Mouth choices come before the loop ends, and usePrefix
@@ -38,7 +38,7 @@ public static class CharacterFactory {
     _thunderstormPrefab = Resources.Load<GameObject>("Thunderstorm");
     _robotPrefab = Resources.Load<GameObject>("RobotFodder");
 
-    _spriteIndeces = new Dictionary<Sprite, sbyte>();
+    _spriteIndices = new Dictionary<Sprite, sbyte>();
     // Maps each sprite to its position in its part's array, which is the index written by
     // CharacterRig.Save; Add throws if one sprite appears twice.
     for(int i=0; i<System.Enum.GetValues(typeof(CharacterRigPart)).Length;i++) {
@@ -46,7 +46,7 @@ public static class CharacterFactory {
       if (sprites != null) {
         // sbyte limits each part to 127 sprites.
         for (sbyte j = 0; j < sprites.Length; ++j) {
-          _spriteIndeces.Add(sprites[j], j);
+          _spriteIndices.Add(sprites[j], j);
         }
       }
     }
@@ -74,7 +74,7 @@ public static class CharacterFactory {
     Hero hero = GameObject.Instantiate(_heroPrefab).GetComponent<Hero>();
 
     if (randomize) {
-      RanomizeCharacter(hero, type);
+      RandomizeCharacter(hero, type);
     }
 
     return hero;
@@ -84,7 +84,7 @@ public static class CharacterFactory {
     Hero hero = GameObject.Instantiate(_heroPrefab).GetComponent<Hero>();
 
     if (randomize) {
-      RanomizeCharacter(hero, gender, type);
+      RandomizeCharacter(hero, gender, type);
     }
 
     return hero;
@@ -102,7 +102,7 @@ public static class CharacterFactory {
     
     // Adds 0..5, as the integer Random.Range excludes its upper bound.
     fodder.Strength = strength+UnityEngine.Random.Range(0, 6);
-    RanomizeCharacter(fodder, type);
+    RandomizeCharacter(fodder, type);
     fodder.IsFodder = true;
 
     return fodder;
@@ -127,17 +127,17 @@ public static class CharacterFactory {
     return thunderstorm;
   }
 
-  public static void RanomizeCharacter(Character character, CharacterType characterType = CharacterType.All) {
+  public static void RandomizeCharacter(Character character, CharacterType characterType = CharacterType.All) {
     // Picks 0 or 1 only, so just the first two Gender values.
     Gender randomGender = (Gender)Random.Range(0, 2);
-    RanomizeCharacter(character, randomGender, characterType);
+    RandomizeCharacter(character, randomGender, characterType);
   }
 
   /// <summary>
   /// For CharacterType.All the prefix depends on part and gender; other types use the lowercase
   /// type name for every part.
   /// </summary>
-  public static void RanomizeCharacter(Character character, Gender gender, CharacterType characterType = CharacterType.All) {
+  public static void RandomizeCharacter(Character character, Gender gender, CharacterType characterType = CharacterType.All) {
     Hero hero = character as Hero;
 
     string spritePrefix = characterType.ToString().ToLower();
@@ -284,11 +284,11 @@ public static class CharacterFactory {
         }
       }
 
-      // When no candidate matches, closedIindex is 0 and not below Count, so the closed eyes are
+      // When no candidate matches, closedIndex is 0 and not below Count, so the closed eyes are
       // left alone.
-      int closedIindex = Random.Range(0, candidates.Count);
-      if (closedIindex < candidates.Count) {
-        character.Rig.SetPart(CharacterRigPart.Eyes_Closed, candidates[closedIindex]);
+      int closedIndex = Random.Range(0, candidates.Count);
+      if (closedIndex < candidates.Count) {
+        character.Rig.SetPart(CharacterRigPart.Eyes_Closed, candidates[closedIndex]);
       }
     }
     else {
@@ -356,8 +356,8 @@ public static class CharacterFactory {
   public static sbyte GetIndex(Sprite sprite) {
     sbyte result = -1;
 
-    if (sprite != null && _spriteIndeces.ContainsKey(sprite)) {
-      result = _spriteIndeces[sprite];
+    if (sprite != null && _spriteIndices.ContainsKey(sprite)) {
+      result = _spriteIndices[sprite];
     }
     return result;
   }

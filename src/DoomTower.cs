@@ -198,7 +198,7 @@ public class DoomTower : Town
         {
             // The object is activated because coroutines only run on active objects.
             gameObject.SetActive(true);
-            StartCoroutine(DoMeteroStrike());
+            StartCoroutine(DoMeteorStrike());
         }
         else
         {
@@ -206,7 +206,7 @@ public class DoomTower : Town
         }
     }
 
-    private IEnumerator DoMeteroStrike()
+    private IEnumerator DoMeteorStrike()
     {
         bool townDestroyed = false;
         // Volcano and Meadow areas are never struck. The target is the first town whose type is

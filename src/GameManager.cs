@@ -209,7 +209,7 @@ public class GameManager : MonoBehaviour
         Player.Reset();
         // Born first, so the look is picked for a grown hero.
         Player.Life.BirthYear = CurrentYear - GENERATION_YEARS;
-        CharacterFactory.RanomizeCharacter(Player, CharacterType.All);
+        CharacterFactory.RandomizeCharacter(Player, CharacterType.All);
 
         World.Generate();
 

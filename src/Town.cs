@@ -42,7 +42,7 @@ public class Town : Node {
 		}
 	}
 	public int Value { get; set; }
-    public int Popultion { get; set; }
+    public int Population { get; set; }
     public TownCulture Culture { get; private set; }
     public int Level { get; private set; }
     public List<Hero> Mates { get; set; }
@@ -345,7 +345,7 @@ public class Town : Node {
 		}
         Hero hero = CharacterFactory.CreateHero(mateGender, CharacterType.All, true);
 		if (Haunted) {
-			CharacterFactory.RanomizeCharacter(hero, mateGender, CharacterType.Ghost_Pirate);
+			CharacterFactory.RandomizeCharacter(hero, mateGender, CharacterType.Ghost_Pirate);
 		}
 		hero.Initialize();
 		hero.FacingLeft = true;

@@ -697,7 +697,7 @@ public class TownEvent : EventSequence
 				_player.Trait1 = null;
 				_player.Trait2 = null;
 				_player.Life.BirthYear = GameManager.Instance.CurrentYear;
-				CharacterFactory.RanomizeCharacter(_player, CharacterType.All);
+				CharacterFactory.RandomizeCharacter(_player, CharacterType.All);
 
 				// A Baby requirement skips BlendGenes. RemoveLoot is called again until it returns
 				// false, so every matching copy is taken from the new generation, not only one.

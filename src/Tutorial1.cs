@@ -178,15 +178,15 @@ public class Tutorial1 : TutorialSequence
 		MessageBox.ShowPassive(ScriptLocalization.Get(titleKey), ScriptLocalization.Get(messageKey), MessageBox.GetIcon(IconType.MessageBasic));
 		// Fires for any inspected node; the handler only advances when the inspected node is the
 		// one directly east.
-		GameManager.Instance.Sidebar.TargetNodeChanged += OnNodeInpsected;
+		GameManager.Instance.Sidebar.TargetNodeChanged += OnNodeInspected;
 	}
 
-	private void OnNodeInpsected(Node targetNode){
+	private void OnNodeInspected(Node targetNode){
 		Node combatPathNode = _worldArea.GetNodeAt(_player.WorldAreaCoords + Direction.East);
 
 		// start combat after node inspected
 		if(targetNode == combatPathNode){
-			GameManager.Instance.Sidebar.TargetNodeChanged -= OnNodeInpsected;
+			GameManager.Instance.Sidebar.TargetNodeChanged -= OnNodeInspected;
 
 			// start combat
 			GameManager.Instance.ForcedPlayerTarget = combatPathNode;
@@ -365,7 +365,7 @@ public class Tutorial1 : TutorialSequence
 		_player.PropertyChanged -= OnPlayerGotFame;
 		_player.PropertyChanged -= OnPlayerGotTribute;
 		_player.MoveStarted -= OnPlayerMovedToPath;
-		GameManager.Instance.Sidebar.TargetNodeChanged -= OnNodeInpsected;
+		GameManager.Instance.Sidebar.TargetNodeChanged -= OnNodeInspected;
 
 		if(_combatEvent != null){
 			_combatEvent.SequenceStarted -= OnCombatSequenceStarted;

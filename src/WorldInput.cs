@@ -19,7 +19,7 @@ public class WorldInput : MonoBehaviour
     private Node _targetNode;
     private float _startCameraSize;
     private float _startTouchDistance;
-    private float _sqrDragThrethhold;
+    private float _sqrDragThreshold;
     private int _uiLayer;
     private Vector2 _screenCenter;
     void Awake()
@@ -28,13 +28,13 @@ public class WorldInput : MonoBehaviour
         {
             // The drag threshold is a fifth of an inch, squared so it can be compared with
             // sqrMagnitude. At 160 dpi that is 32 px, stored as 1024.
-            _sqrDragThrethhold = Screen.dpi * 0.2f;
-            _sqrDragThrethhold *= _sqrDragThrethhold;
+            _sqrDragThreshold = Screen.dpi * 0.2f;
+            _sqrDragThreshold *= _sqrDragThreshold;
         }
         else
         {
             // Unity reports dpi as 0 when it is unknown. 100 squared means a 10 px drag.
-            _sqrDragThrethhold = 100;
+            _sqrDragThreshold = 100;
         }
         _uiLayer = LayerMask.NameToLayer("UI");
         _screenCenter = new Vector2(Screen.width / 2, Screen.height / 2);
@@ -186,7 +186,7 @@ public class WorldInput : MonoBehaviour
                     {
                         Vector2 delta = inputPos - _startPos;
                         // Once the threshold is crossed, panning stays on until release.
-                        if (delta.sqrMagnitude >= _sqrDragThrethhold)
+                        if (delta.sqrMagnitude >= _sqrDragThreshold)
                         {
                             _panZoomActive = true;
                         }

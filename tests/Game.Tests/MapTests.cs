@@ -37,7 +37,7 @@ public class MapTests
 		using (new GameHarness())
 		{
 			Player p = GameHarness.Player;
-			Direction side = Sides.First(d => p.Controller.CanMoveInDiection(d));
+			Direction side = Sides.First(d => p.Controller.CanMoveInDirection(d));
 			Node target = p.HostWorldArea.GetNodeAt(p.WorldAreaCoords + side);
 			GameHarness.Key(KeyOf(side));
 			Assert.Same(target, p.HostNode);
