@@ -113,13 +113,13 @@ public class Tutorial1 : TutorialSequence
 		// show goal message, wait for close
 		LootCalloutTarget fameGoalTarget = GameManager.Instance.FamePanel.CalloutTarget;
 		_targetArrow.StartTracking(fameGoalTarget.transform);
-		// Flips the arrow to point at the fame panel; OnLifeMessageClosed resets the rotation to
+		// Flips the arrow to point at the fame panel; OnGoalMessageClosed resets the rotation to
 		// identity before the arrow is reused.
 		_targetArrow.transform.Rotate(0, 0, 180);
-		MessageBox.Show(ScriptLocalization.Get("GAME GOAL"), ScriptLocalization.Get("GAME GOAL Message"), OnLifeMessageClosed, LootFactory.GetIcon(StatBonusType.Fame));
+		MessageBox.Show(ScriptLocalization.Get("GAME GOAL"), ScriptLocalization.Get("GAME GOAL Message"), OnGoalMessageClosed, LootFactory.GetIcon(StatBonusType.Fame));
 	}
 
-	private void OnLifeMessageClosed(){
+	private void OnGoalMessageClosed(){
 		Node startPathNode = _worldArea.GetNodeAt(_player.WorldAreaCoords + Direction.East);
 		_targetArrow.transform.rotation = Quaternion.identity;
 		_targetArrow.StartTracking(startPathNode.transform);
