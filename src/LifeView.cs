@@ -23,12 +23,12 @@ public class LifeView : DataBinding<LifespanTracker>
     {
         if (life != null)
         {
-            int age = life.RemainingLife;
-            _text.text = age.ToString();
+            int remainingLife = life.RemainingLife;
+            _text.text = remainingLife.ToString();
 
             // Immortal or more than ten years left counts as healthy; ten or fewer tints the icon
             // and bounces it.
-            if (life.Immortal || age > 10)
+            if (life.Immortal || remainingLife > 10)
             {
                 _icon.color = Color.white;
                 _scaler.Stop();
