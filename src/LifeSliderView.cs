@@ -27,9 +27,9 @@ public class LifeSliderView : DataBinding<LifespanTracker>
     {
         if (life != null)
         {
-            int age = life.RemainingLife;
+            int remainingLife = life.RemainingLife;
             _slider.maxValue = life.TopLifespanReached;
-            _slider.value = age;
+            _slider.value = remainingLife;
 
             if (_toolTip != null)
             {
