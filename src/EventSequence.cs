@@ -70,9 +70,7 @@ public abstract class EventSequence : MonoBehaviour
     {
 		_initialized = true;
 
-		var parent = transform.parent;
-
-		RectTransform rt = parent.Find ("PlayerStart") as RectTransform;
+		RectTransform rt = transform.parent.Find ("PlayerStart") as RectTransform;
 
 		Vector3[] corners = new Vector3[4];
 		rt.GetWorldCorners (corners);
