@@ -173,8 +173,7 @@ public class Callout : MonoBehaviour
 
 	IEnumerator DoGrowUp(Transform target)
 	{
-		Vector2 position = (Vector2)target.position + Offset;
-		SetPosition(position);
+		SetPosition((Vector2)target.position + Offset);
 		float time = 0f;
 		while (time < GrowDuration)
 		{
