@@ -19,9 +19,9 @@ public static class NameFactory
     static NameFactory()
     {
         // Load raw xml and get top node
-        TextAsset ta = (TextAsset)Resources.Load("data/xml/names");
+        TextAsset namesAsset = (TextAsset)Resources.Load("data/xml/names");
         _xmlNamesRaw = new System.Xml.XmlDocument();
-        _xmlNamesRaw.LoadXml(ta.text);
+        _xmlNamesRaw.LoadXml(namesAsset.text);
         _root = _xmlNamesRaw.DocumentElement;
         _xmlHeroFirst = _root.SelectSingleNode("HEROFIRST");
         _xmlHeroFirstFemale = _root.SelectSingleNode("HEROFIRSTFEMALE");
