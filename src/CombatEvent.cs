@@ -216,16 +216,16 @@ public class CombatEvent : EventSequence
         Vector2 playerCenterOffset = _player.EventScale / 2.0f - Vector2.one;
         playerCenterOffset.x = -playerCenterOffset.x;
 
-        RectTransform star = _letterbox.Find("PlayerTarget") as RectTransform;
-        _playerTarget = (Vector2)star.TransformPoint(star.rect.center) + playerCenterOffset;
+        RectTransform marker = _letterbox.Find("PlayerTarget") as RectTransform;
+        _playerTarget = (Vector2)marker.TransformPoint(marker.rect.center) + playerCenterOffset;
 
         Vector2 centerOffset = _enemy.EventScale / 2.0f - Vector2.one;
 
-        star = _letterbox.Find("EnemyStart") as RectTransform;
-        _enemyStart = (Vector2)star.TransformPoint(star.rect.center) + centerOffset;
+        marker = _letterbox.Find("EnemyStart") as RectTransform;
+        _enemyStart = (Vector2)marker.TransformPoint(marker.rect.center) + centerOffset;
 
-        star = _letterbox.Find("EnemyTarget") as RectTransform;
-        _enemyTarget = (Vector2)star.TransformPoint(star.rect.center) + centerOffset;
+        marker = _letterbox.Find("EnemyTarget") as RectTransform;
+        _enemyTarget = (Vector2)marker.TransformPoint(marker.rect.center) + centerOffset;
 
         _enemy.transform.position = _enemyStart;
         _enemy.FacingLeft = true;
