@@ -37,16 +37,16 @@ public class Clouds : MonoBehaviour {
 				cloud.SetSide(Direction.None, !open);
 
 				foreach (Direction direction in DirectionHelper.SideDirections) {
-					Coords c = coords + direction;
+					Coords neighborCoords = coords + direction;
 
 					// Get the neighbor
-					Cloud c2 = null;
+					Cloud neighbor = null;
 					// Off-map neighbours stay null and are treated as covered, so edges toward the
 					// map border show when open.
-					if (_worldArea.InRange(c)) { c2 = _map[c.x,c.y]; }
+					if (_worldArea.InRange(neighborCoords)) { neighbor = _map[neighborCoords.x,neighborCoords.y]; }
 					
 					// if neighbor not set or not opened, set side
-					if (c2 == null || !c2.Open) {
+					if (neighbor == null || !neighbor.Open) {
 						cloud.SetSide(direction, open);
 					}
 					
@@ -55,7 +55,7 @@ public class Clouds : MonoBehaviour {
 						cloud.SetSide(direction, false);
 						// The opened neighbour's facing edge is hidden when this cell opens and
 						// shown again when it closes.
-						c2.SetSide(DirectionHelper.Flip(direction), !open);
+						neighbor.SetSide(DirectionHelper.Flip(direction), !open);
 					}
 				}
 
