@@ -379,7 +379,7 @@ public class WorldArea : MonoBehaviour {
         // Whatever already sat in the cell is handed to the new node as contents and its
         // GameObject destroyed. This is how a building replaces a build location, and how a loaded
         // node replaces a generated one.
-        Node trueNode = _map[x, y];
+        Node previousNode = _map[x, y];
 
         _map[x, y] = node;
         node.transform.position = CoordsToPosition(x, y);
@@ -389,9 +389,9 @@ public class WorldArea : MonoBehaviour {
             node.SortingOrder = 1000 * (WorldHeight - y);
         }
 
-        if (trueNode != null) {
-            node.AddContents(trueNode);
-            Destroy(trueNode.gameObject);
+        if (previousNode != null) {
+            node.AddContents(previousNode);
+            Destroy(previousNode.gameObject);
         }
 
         // The host area is set before Initialize so the node can reach its area while
