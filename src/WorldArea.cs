@@ -168,7 +168,7 @@ public class WorldArea : MonoBehaviour {
         }
         for (int y = 0; y < WorldHeight; ++y) {
             for (int x = 0; x < WorldWidth; ++x) {
-                GameObject child = GameObject.Instantiate(_backgroundFillPrefab) as GameObject;
+                GameObject child = GameObject.Instantiate(_backgroundFillPrefab);
                 child.GetComponent<SpriteRenderer>().sprite = Skin.BackgroundFill;
                 child.transform.position = CoordsToPosition(x, y);
                 child.transform.SetParent(backgroundHolder.transform);
