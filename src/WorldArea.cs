@@ -294,8 +294,7 @@ public class WorldArea : MonoBehaviour {
         for (int y = 1; y < WorldHeight - 1; ++y) {
             for (int x = 1; x < WorldWidth - 1; ++x) {
                 if (_map[x, y] == null) {
-                    Node place = NodeFactory.CreateNode(NodeType.Empty);
-                    PlaceNode(place, x, y);
+                    PlaceNode(NodeFactory.CreateNode(NodeType.Empty), x, y);
                 }
             }
         }
