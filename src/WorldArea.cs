@@ -605,8 +605,8 @@ public class WorldArea : MonoBehaviour {
         Coords nodeCoords = node.WorldAreaCoords;
         Coords[] sides = Coords.SideCoords;
         for (int i = 0; i < sides.Length; ++i) {
-            var dir = new Coords(nodeCoords.x + sides[i].x, nodeCoords.y + sides[i].y);
-            Node n = GetNodeAt(dir);
+            var neighborCoords = new Coords(nodeCoords.x + sides[i].x, nodeCoords.y + sides[i].y);
+            Node n = GetNodeAt(neighborCoords);
             if (n != null) {
                 neighbors.Add(n);
             }
