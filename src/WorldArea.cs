@@ -998,8 +998,8 @@ public class WorldArea : MonoBehaviour {
             }
         }
 
-        bool spawnBoss = reader.ReadBoolean();
-        if (spawnBoss) {
+        bool hasBoss = reader.ReadBoolean();
+        if (hasBoss) {
             Vector2 bossPos = new Vector2(reader.ReadSingle(), reader.ReadSingle());
             // The boss is looked up through the whole world, not this area, by its saved world
             // position.
