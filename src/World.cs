@@ -312,7 +312,6 @@ public class World : WorldBase
 	}
 	public GameObject[] MoveAirship(int airshipStyle = 1, bool bypassToPlayerWorldArea = false)
 	{
-		GameObject[] subscribeObj = new GameObject[2];
 		for(int i = 0; i < WorldAreas.Length; i++)
 		{
 			if(WorldAreas[i].Airships != null && WorldAreas[i].Airships.Count > 0) 
@@ -326,8 +325,7 @@ public class World : WorldBase
 				}
 			}
 		}
-		subscribeObj = CreateAirshipRandomly(airshipStyle, bypassToPlayerWorldArea);
-		return subscribeObj;
+		return CreateAirshipRandomly(airshipStyle, bypassToPlayerWorldArea);
 	}
 	public GameObject MoveCaravan()
 	{
