@@ -86,8 +86,7 @@ public class BorderPath : Node
 
     public override string GetName()
     {
-        string name = GetTypeName();
-        return name;
+        return GetTypeName();
     }
 
     public override void SaveObjects(BinaryWriter writer)

@@ -22,7 +22,6 @@ public class Dock : Node
     /// </summary>
     public override string GetName()
     {
-        string name = GetTypeName();
-        return name;
+        return GetTypeName();
     }
 }

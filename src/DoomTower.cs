@@ -441,8 +441,7 @@ public class DoomTower : Town
 
     public override string GetName()
     {
-        string name = GetTypeName();
-        return name;
+        return GetTypeName();
     }
 
     public override void SaveObjects(BinaryWriter writer)

@@ -92,9 +92,7 @@ public class HiddenCave : ClearableNode {
 
     public override string GetName()
     {
-        var template = GetTypeName();
-
-        return template;
+        return GetTypeName();
     }
 
     public override void SaveObjects(System.IO.BinaryWriter writer)

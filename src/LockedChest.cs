@@ -71,7 +71,6 @@ public class LockedChest : ClearableNode
 
     public override string GetName()
     {
-        var template = GetTypeName();
-        return template;
+        return GetTypeName();
     }
 }

@@ -18,7 +18,6 @@ public class LockedTomb : LockedChest
 
     public override string GetName()
     {
-        var template = GetTypeName();
-        return template;
+        return GetTypeName();
     }
 }

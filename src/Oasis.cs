@@ -86,7 +86,6 @@ public class Oasis : Water
 
     public override string GetName()
     {
-        var template = GetTypeName();
-        return template;
+        return GetTypeName();
     }
 }

@@ -61,7 +61,6 @@ public class OfferingPot : ClearableNode
 
     public override string GetName()
     {
-        var template = GetTypeName();
-        return template;
+        return GetTypeName();
     }
 }

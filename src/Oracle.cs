@@ -53,7 +53,6 @@ public class Oracle : Node
 
     public override string GetName()
     {
-        var template = GetTypeName();
-        return template;
+        return GetTypeName();
     }
 }

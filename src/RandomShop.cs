@@ -47,8 +47,7 @@ public class RandomShop : Shop
 
     public override string GetName()
     {
-        var template = GetTypeName();
-        return template;
+        return GetTypeName();
     }
 
     public void RestockInventory()

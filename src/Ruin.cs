@@ -152,8 +152,7 @@ public class Ruin : Node
 
     public override string GetName()
     {
-        string typeName = GetTypeName();
-        return typeName;
+        return GetTypeName();
     }
 
     /// <summary>

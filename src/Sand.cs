@@ -41,8 +41,7 @@ public class Sand : ClearableNode
 
     public override string GetName()
     {
-        string typeName = GetTypeName();
-        return typeName;
+        return GetTypeName();
     }
 
     #endregion

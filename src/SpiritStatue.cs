@@ -63,8 +63,7 @@ public class SpiritStatue : ClearableNode
 
     public override string GetName()
     {
-        string typeName = GetTypeName();
-        return typeName;
+        return GetTypeName();
     }
 
     #endregion

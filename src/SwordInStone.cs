@@ -63,8 +63,7 @@ public class SwordInStone : ClearableNode
 
     public override string GetName()
     {
-        string typeName = GetTypeName();
-        return typeName;
+        return GetTypeName();
     }
 
     #endregion
