@@ -143,9 +143,7 @@ public class DoomTower : Town
 
     public override void RefreshTownType()
     {
-        TownType townType = null;
-        townType = GetTownType("DoomTower");
-        this.TownType = townType;
+        this.TownType = GetTownType("DoomTower");
         RefreshMates(false);
     }
 
