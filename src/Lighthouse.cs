@@ -14,7 +14,7 @@ public class Lighthouse : Node
 
         // Squared radius avoids a square root; with Range 3, offsets up to 9 squared distance
         // qualify.
-        float range = Range*Range;
+        float rangeSqr = Range*Range;
 
         var center = WorldAreaCoords;
         Coords coords = default(Coords);
@@ -22,7 +22,7 @@ public class Lighthouse : Node
         {
             for(coords.x = center.x - Range; coords.x <= center.x + Range; coords.x++)
             {
-                if(coords.SqrDistance(center) <= range)
+                if(coords.SqrDistance(center) <= rangeSqr)
                 {
                     HostWorldArea.Open(coords);
                 }
