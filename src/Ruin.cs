@@ -200,9 +200,9 @@ public class Ruin : Node
     public override void LoadConnections(BinaryReader reader)
     {
         // Drops the idol host placed by the scene prefab before the saved state rebuilds the loot.
-        LootHost idol = GetComponentInChildren<LootHost>();
-        if (idol != null)
-            Destroy(idol.gameObject);
+        LootHost idolHost = GetComponentInChildren<LootHost>();
+        if (idolHost != null)
+            Destroy(idolHost.gameObject);
 
         base.LoadConnections(reader);
 
