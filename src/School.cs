@@ -31,7 +31,7 @@ public class School : Node
         if (_producer == null) _producer = GetComponent<LootProducer>();
         return new string[] { _producer.SpawnDelay.ToString() };
     }
-    void RandomizeBook(LootHost _loothost = null)
+    void RandomizeBook(LootHost lootHost = null)
     {
         SetBookTrait(LootFactory.RandomTrait());
     }
