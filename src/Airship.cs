@@ -5,7 +5,7 @@ using UnityEngine;
 public class Airship : Node
 {
     private int _stationID;
-    private Airship _connectedStation;
+    private Airship _connectedAirship;
     /// <summary>
     /// The setter links both stations to each other. Calling it on the far side stops there,
     /// because that side already points back and the inequality check blocks a second pass.
@@ -14,24 +14,24 @@ public class Airship : Node
     {
         get
         {
-            return _connectedStation;
+            return _connectedAirship;
         }
         set
         {
-            if (_connectedStation != value)
+            if (_connectedAirship != value)
             {
-                if (_connectedStation != null)
+                if (_connectedAirship != null)
                 {
-                    _connectedStation.Destroyed -= OnConnectedStationDestroyed;
+                    _connectedAirship.Destroyed -= OnConnectedAirshipDestroyed;
                 }
-                _connectedStation = value;
+                _connectedAirship = value;
                 // A station can be entered only while it has a partner. Dropping the link makes it
                 // unenterable again.
-                this.Enterable = _connectedStation != null;
-                if (_connectedStation != null)
+                this.Enterable = _connectedAirship != null;
+                if (_connectedAirship != null)
                 {
-                    _connectedStation.Destroyed += OnConnectedStationDestroyed;
-                    _connectedStation.ConnectedAirship = this;
+                    _connectedAirship.Destroyed += OnConnectedAirshipDestroyed;
+                    _connectedAirship.ConnectedAirship = this;
                 }
             }
         }
@@ -75,7 +75,7 @@ public class Airship : Node
     /// Drops the link when the partner is destroyed. The setter unsubscribes first, so this handler
     /// never fires for a stale station.
     /// </summary>
-    private void OnConnectedStationDestroyed(Node connectedStation)
+    private void OnConnectedAirshipDestroyed(Node connectedStation)
     {
         ConnectedAirship = null;
     }
