@@ -97,12 +97,12 @@ public class Town : Node {
         base.Awake();
         Mates = new List<Hero>();
 		_tributeProducer = GetComponent<LootProducer>();
-		GameManager gm = GameManager.Instance;
-		_player = gm.Player;
-		_eventView = gm.EventView;
+		GameManager gameManager = GameManager.Instance;
+		_player = gameManager.Player;
+		_eventView = gameManager.EventView;
 		_skinColor = CharacterFactory.RandomSkinColor();
 		_hairColor = CharacterFactory.RandomHairColor();
-        gm.YearChanged += OnYearChanged;
+        gameManager.YearChanged += OnYearChanged;
 		// With int.MinValue as the death year, the first year change always spawns an owner.
 		_ownerDeathYear = int.MinValue;
 	}
@@ -490,12 +490,12 @@ public class Town : Node {
 	    if (HostWorldArea != null) {
 		    List<Node> neighbors = HostWorldArea.GetNeighbors(this);
 		    for (int i = 0; i < neighbors.Count; ++i) {
-			    TownImprovement imp = neighbors[i].GetComponent<TownImprovement>();	
-			    if (imp != null && areaNeighbors.ContainsKey(neighbors[i].type)) {
+			    TownImprovement improvement = neighbors[i].GetComponent<TownImprovement>();	
+			    if (improvement != null && areaNeighbors.ContainsKey(neighbors[i].type)) {
 				    ++areaNeighbors[neighbors[i].type];
 				    ++neighborCount;
-				    if (cultures.ContainsKey(imp.Culture)) {
-                        ++cultures[imp.Culture];
+				    if (cultures.ContainsKey(improvement.Culture)) {
+                        ++cultures[improvement.Culture];
                     }
 
 				    if (neighbors[i].type == NodeType.Cathedral) {
