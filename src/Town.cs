@@ -391,11 +391,11 @@ public class Town : Node {
         hero.MateDifficulty = diff;
 
         // Set mate requirement
-        int heroCulture = UnityEngine.Random.Range(0, Level + 1);
+        int cultureRoll = UnityEngine.Random.Range(0, Level + 1);
         TownCulture matingCulture = TownCulture.Fame;
-        if (heroCulture == 0) {
-            heroCulture = UnityEngine.Random.Range(0, 11);
-            if (heroCulture == 0)
+        if (cultureRoll == 0) {
+            cultureRoll = UnityEngine.Random.Range(0, 11);
+            if (cultureRoll == 0)
                 matingCulture = TownCulture.Family;
             else
                 matingCulture = TownCulture.Exploration;
