@@ -72,7 +72,7 @@ public class Town : Node {
 					if (tribute != null) {
 						// The tribute is instantiated so that writing the stat bonus value changes
 						// only this town's copy, not the shared asset.
-						Loot tributeCopy = (Loot)UnityEngine.Object.Instantiate(tribute);
+						Loot tributeCopy = UnityEngine.Object.Instantiate(tribute);
 						StatBonus bonus = tributeCopy as StatBonus;
 						if (bonus != null) {
 							bonus.Value = _townType.StatBonusValue;
@@ -619,7 +619,7 @@ public class Town : Node {
     }
 
     protected TownType GetTownType(string name) {
-        string typePath = string.Format("Nodes/Town Types/{0}", name.ToString());
+        string typePath = string.Format("Nodes/Town Types/{0}", name);
         TownType type = Resources.Load<TownType>(typePath);
         if (type == null) {
             Debug.LogWarning("Town type not found at path: " + typePath);
