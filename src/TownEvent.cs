@@ -383,7 +383,7 @@ public class TownEvent : EventSequence
 					if (_hostTown.HasMonument)
 					{
 						// Display nothing for mate requirement
-						StatBonus nothing = LootFactory.Create(StatBonusType.None, 0) as StatBonus;
+						StatBonus nothing = LootFactory.Create(StatBonusType.None, 0);
 						_mateReqCallout.Icon = nothing.CalloutIcon;
 						_mateReqCallout.Text = nothing.Value.ToString();
 
@@ -593,7 +593,7 @@ public class TownEvent : EventSequence
 				float startTime = Time.time;
 
 				// Pre-fade results
-				Image fameResultsImage = _fameResultsUI.GetComponent<Image>() as Image;
+				Image fameResultsImage = _fameResultsUI.GetComponent<Image>();
 				Color fameColor = fameResultsImage.color;
 				fameColor.a = 0f;
 				fameResultsImage.color = fameColor;
