@@ -79,27 +79,27 @@ public class TownInfoView : MonoBehaviour
     /// <summary>
     /// Refreshes the info view from a town type, instead of town data.
     /// </summary>
-    public void RefreshFromTownType(TownType ttype)
+    public void RefreshFromTownType(TownType townType)
     {
-        if (ttype != null)
+        if (townType != null)
         {
-            _townTypeManualData = ttype;
+            _townTypeManualData = townType;
 
             // Handle the tributes
-            if (ttype.Tributes.Length > 0)
+            if (townType.Tributes.Length > 0)
             {
-                var tribute = ttype.Tributes[0];
+                var tribute = townType.Tributes[0];
 				// This writes into the shared tribute object, so the type's bonus value persists
 				// on it beyond this view.
 				if (tribute is StatBonus)
 				{
-					(tribute as StatBonus).Value = ttype.StatBonusValue;
+					(tribute as StatBonus).Value = townType.StatBonusValue;
 				}
                 _tributeView.SetTargetValue(tribute);
                 // Only the first tribute is shown. A null first entry shows the "No tribute." text
                 // and keeps the previous tooltip.
                 if (tribute != null)
-                    _tributeText.text = string.Format(I2.Loc.ScriptLocalization.Get("Town tribute description"), ttype.SpawnDelay.ToString());
+                    _tributeText.text = string.Format(I2.Loc.ScriptLocalization.Get("Town tribute description"), townType.SpawnDelay.ToString());
                 else
                     _tributeText.text = I2.Loc.ScriptLocalization.Get("No tribute.");
 
@@ -119,7 +119,7 @@ public class TownInfoView : MonoBehaviour
 
             // Handle traits
             _townTraitCounts.Clear();
-            var traitRef = ttype.Traits;
+            var traitRef = townType.Traits;
             for (int i = 0; i < traitRef.Length; i++)
             {
                 if (traitRef[i] != null)
