@@ -106,8 +106,8 @@ public class TownInfoView : MonoBehaviour
 
                 if (tribute != null)
                 {
-                    string tooltipKey = "<color=yellow>" + tribute.GetName() + "</color>: " + tribute.GetDescription();
-                    _tributeView.gameObject.GetComponent<Tooltip>().Text = tooltipKey;
+                    string tooltipText = "<color=yellow>" + tribute.GetName() + "</color>: " + tribute.GetDescription();
+                    _tributeView.gameObject.GetComponent<Tooltip>().Text = tooltipText;
                 }
             }
             else
@@ -147,7 +147,7 @@ public class TownInfoView : MonoBehaviour
             // no guaranteed order since List.Sort is unstable.
             sortList.Sort((x, y) => x.Value.CompareTo(y.Value));
 
-            string tooltipText = string.Empty;
+            string traitKey = string.Empty;
             for (int i = 0; i < _traitImages.Length; i++)
             {
                 if (i < sortList.Count)
@@ -156,8 +156,8 @@ public class TownInfoView : MonoBehaviour
                     _traitImages[i].sprite = LootFactory.GetIcon(sortList[i].Key);
                     // The enum name is turned into a localization key; the description key is that
                     // key plus " Description".
-                    tooltipText = GetFormattedTraitKey(sortList[i].Key.ToString());
-                    _traitImages[i].gameObject.GetComponent<Tooltip>().Text = "<color=yellow>" + I2.Loc.ScriptLocalization.Get(tooltipText) + "</color>: " + I2.Loc.ScriptLocalization.Get(tooltipText + " Description");
+                    traitKey = GetFormattedTraitKey(sortList[i].Key.ToString());
+                    _traitImages[i].gameObject.GetComponent<Tooltip>().Text = "<color=yellow>" + I2.Loc.ScriptLocalization.Get(traitKey) + "</color>: " + I2.Loc.ScriptLocalization.Get(traitKey + " Description");
                 }
                 else
                 {
@@ -230,15 +230,15 @@ public class TownInfoView : MonoBehaviour
             }
             sortList.Sort((x, y) => x.Value.CompareTo(y.Value));
 
-            string tooltipText = string.Empty;
+            string traitKey = string.Empty;
             for (int i = 0; i < _traitImages.Length; i++)
             {
                 if (i < sortList.Count)
                 {
                     _traitImages[i].gameObject.SetActive(true);
                     _traitImages[i].sprite = LootFactory.GetIcon(sortList[i].Key);
-                    tooltipText = GetFormattedTraitKey(sortList[i].Key.ToString());
-                    _traitImages[i].gameObject.GetComponent<Tooltip>().Text = "<color=yellow>" + I2.Loc.ScriptLocalization.Get(tooltipText) + "</color>: " + I2.Loc.ScriptLocalization.Get(tooltipText + " Description");
+                    traitKey = GetFormattedTraitKey(sortList[i].Key.ToString());
+                    _traitImages[i].gameObject.GetComponent<Tooltip>().Text = "<color=yellow>" + I2.Loc.ScriptLocalization.Get(traitKey) + "</color>: " + I2.Loc.ScriptLocalization.Get(traitKey + " Description");
                 }
                 else
                 {
