@@ -124,34 +124,34 @@ public class MatingGame : MonoBehaviour {
 		lootDeck.Add(StrBonusMedium(parent1.Strength));
 		lootDeck.Add(StrBonusLarge(parent1.Strength));
 
-		Loot lootDmgBonusSmall = null;
+		Loot townTraitLoot = null;
 		// Town level 1 replaces this card with a random town trait. From generation 7 and outside
 		// the tutorial, it has a 1 in 18 chance of being Golden.
 		if(town.Level >= 1) {
-			lootDmgBonusSmall = town.TownType.Traits[Random.Range(0, town.TownType.Traits.Length)];
+			townTraitLoot = town.TownType.Traits[Random.Range(0, town.TownType.Traits.Length)];
 			if(GameManager.Instance.CurrentGeneration >= 7 && !GameControl.Instance.Tutorial) 
 			{
 				if(Random.Range(0, 18) == 1) 
 				{
 					Debug.Log("Creating Golden Trait, lucky");
-					lootDmgBonusSmall = LootFactory.Create(EquipmentType.Golden);
+					townTraitLoot = LootFactory.Create(EquipmentType.Golden);
 				}
 			}
 		}
-		if(lootDmgBonusSmall == null || GameControl.Instance.Tutorial) {
-			lootDmgBonusSmall = StrBonusSmall(parent1.Strength);
+		if(townTraitLoot == null || GameControl.Instance.Tutorial) {
+			townTraitLoot = StrBonusSmall(parent1.Strength);
 		}
-		lootDeck.Add(lootDmgBonusSmall);
+		lootDeck.Add(townTraitLoot);
 
 		// At town level 2 this card rerolls a town trait. Below level 2 it keeps the previous
 		// card's loot, which makes it a duplicate.
 		if(town.Level >= 2) {
-			lootDmgBonusSmall = town.TownType.Traits[Random.Range(0, town.TownType.Traits.Length)];
+			townTraitLoot = town.TownType.Traits[Random.Range(0, town.TownType.Traits.Length)];
 		}
-		if(lootDmgBonusSmall == null || GameControl.Instance.Tutorial) {
-			lootDmgBonusSmall = DmgBonusSmall();
+		if(townTraitLoot == null || GameControl.Instance.Tutorial) {
+			townTraitLoot = DmgBonusSmall();
 		}
-		lootDeck.Add(lootDmgBonusSmall);
+		lootDeck.Add(townTraitLoot);
 
 		// Parent 1
 		lootDeck.Add(GetLootFromTrait(parent1.Trait1, hasGreedyTrait, parent1));
