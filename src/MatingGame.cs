@@ -322,13 +322,13 @@ public class MatingGame : MonoBehaviour {
 	/// <summary>
 	/// Strength tiers: below 40 gives +1, 40 to 99 gives +2, 100 and up gives +3.
 	/// </summary>
-	Loot StrBonusSmall(int parent1Str) {
+	Loot StrBonusSmall(int parentStrength) {
 		int bonus = 1;
-		if (parent1Str >= 40 && parent1Str < 100)
+		if (parentStrength >= 40 && parentStrength < 100)
 		{
 			bonus += 1;
 		}
-		else if (parent1Str >= 100)
+		else if (parentStrength >= 100)
 		{
 			bonus += 2;
 		}
@@ -336,13 +336,13 @@ public class MatingGame : MonoBehaviour {
 		return LootFactory.Create(StatBonusType.Strength, bonus);
 	}
 
-	Loot StrBonusMedium(int parent1Str) {
+	Loot StrBonusMedium(int parentStrength) {
 		int bonus = 3;
-		if (parent1Str >= 40 && parent1Str < 100)
+		if (parentStrength >= 40 && parentStrength < 100)
 		{
 			bonus += 1;
 		}
-		else if (parent1Str >= 100)
+		else if (parentStrength >= 100)
 		{
 			bonus += 2;
 		}
@@ -353,13 +353,13 @@ public class MatingGame : MonoBehaviour {
 	/// <summary>
 	/// Large strength bonus: 7, 9, or 11 across the same strength tiers.
 	/// </summary>
-	Loot StrBonusLarge(int parent1Str) {
+	Loot StrBonusLarge(int parentStrength) {
 		int bonus = 7;
-		if (parent1Str >= 40 && parent1Str < 100)
+		if (parentStrength >= 40 && parentStrength < 100)
 		{
 			bonus += 2;
 		}
-		else if (parent1Str >= 100)
+		else if (parentStrength >= 100)
 		{
 			bonus += 4;
 		}
