@@ -511,22 +511,22 @@ public class MatingGame : MonoBehaviour {
     public void DoAllRevealType() {
         if(_revealTypeCount > 0)
         { 
-            int fewerRevealType = _revealTypeCount;
+            int revealsLeft = _revealTypeCount;
 
-            List<FlipCard> randomCard = new List<FlipCard>();
+            List<FlipCard> unrevealedCards = new List<FlipCard>();
             for (int i = 0; i < Cards.Length; i++)
             {
-                randomCard.Add(Cards[i]);
+                unrevealedCards.Add(Cards[i]);
             }
 
 
-            while (fewerRevealType > 0)
+            while (revealsLeft > 0)
             {
-                int randomIndex = Random.Range(0, randomCard.Count);
-                FlipCard card = randomCard[randomIndex];
-                randomCard.RemoveAt(randomIndex);
+                int randomIndex = Random.Range(0, unrevealedCards.Count);
+                FlipCard card = unrevealedCards[randomIndex];
+                unrevealedCards.RemoveAt(randomIndex);
                 card.RevealType();
-                fewerRevealType--;
+                revealsLeft--;
             }
 
         }   
