@@ -556,7 +556,10 @@ public class MatingGame : MonoBehaviour {
 		// Self-assignment re-runs the setters to rewrite the labels.
 		TraitCardsFound = TraitCardsFound;
 		RareCardsFound = RareCardsFound;
+		CheckRoundEnd();
+	}
 
+	void CheckRoundEnd() {
 		// Callouts fly out only after the last flip and every reveal have finished. Reveals share
 		// _cardsFlipping for exactly this reason, and the last of them to finish runs this check.
 		if(FlipsRemaining == 0 && _cardsFlipping == 0) {
@@ -582,17 +585,7 @@ public class MatingGame : MonoBehaviour {
 	void OnRevealTypeComplete(FlipCard card) {
 		_cardsFlipping--;
 		// A reveal that finishes after the last flip runs the round-end check itself.
-		if(FlipsRemaining == 0 && _cardsFlipping == 0) {
-			GameObject.Find("FlipBoard").GetComponent<Image>().color = Color.gray;
-			GameObject.Find("StatPanel").GetComponent<Image>().color = Color.gray;
-			_calloutsMoving = 0;
-			for(int i = 0; i < Cards.Length; i++) {
-				if(Cards[i].IsFlipped) {
-					_calloutsMoving++;
-					Cards[i].MoveCalloutTo(_calloutTarget);
-				}
-			}
-		}
+		CheckRoundEnd();
 	}
 
 	void OnCalloutMoveComplete(FlipCard card) {
